@@ -73,7 +73,7 @@ namespace ElleLix.MxAccess {
                             // When the last sink goes, the connection point is released and set to
                             // null. The next add then calls Init and finds it again.
                             if (helpercount == 1) {
-                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                                if (Marshal.IsComObject(m_ConnectionPoint)) Marshal.ReleaseComObject(m_ConnectionPoint);
                                 m_ConnectionPoint = null;
                                 m_aEventSinkHelpers = null;
                             }
@@ -164,7 +164,7 @@ namespace ElleLix.MxAccess {
                             // The same last-sink rule holds as for buffered changes. A count of 1
                             // before removal releases the shared connection point.
                             if (helpercount == 1) {
-                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                                if (Marshal.IsComObject(m_ConnectionPoint)) Marshal.ReleaseComObject(m_ConnectionPoint);
                                 m_ConnectionPoint = null;
                                 m_aEventSinkHelpers = null;
                             }
@@ -197,7 +197,7 @@ namespace ElleLix.MxAccess {
                             m_aEventSinkHelpers.RemoveAt(i);
                             m_ConnectionPoint.Unadvise(tempSinkHelper.m_dwCookie);
                             if (helpercount == 1) {
-                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                                if (Marshal.IsComObject(m_ConnectionPoint)) Marshal.ReleaseComObject(m_ConnectionPoint);
                                 m_ConnectionPoint = null;
                                 m_aEventSinkHelpers = null;
                             }
@@ -230,7 +230,7 @@ namespace ElleLix.MxAccess {
                             m_aEventSinkHelpers.RemoveAt(i);
                             m_ConnectionPoint.Unadvise(tempSinkHelper.m_dwCookie);
                             if (helpercount == 1) {
-                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                                if (Marshal.IsComObject(m_ConnectionPoint)) Marshal.ReleaseComObject(m_ConnectionPoint);
                                 m_ConnectionPoint = null;
                                 m_aEventSinkHelpers = null;
                             }

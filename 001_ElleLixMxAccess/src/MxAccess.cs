@@ -16,9 +16,9 @@ namespace ElleLix.MxAccess
     ClassInterface(ClassInterfaceType.None),
     TypeLibType(TypeLibTypeFlags.FCanCreate),
     Guid("C30B52F5-2CB5-4760-AF0A-3A344A7EB5DC"),
-    ComSourceInterfaces(new System.Type[] {
+    ComSourceInterfaces(
         typeof(ElleLix.MxAccess._ILMXProxyServerEvents),
-        typeof(ElleLix.MxAccess._ILMXProxyServerEvents2)})]
+        typeof(ElleLix.MxAccess._ILMXProxyServerEvents2))]
     public class LMXProxyServerClass :
         ILMXProxyServer5,
         LMXProxyServer,
@@ -82,6 +82,12 @@ namespace ElleLix.MxAccess
         // single item.
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(0x60060001)]
         public virtual extern void SetBufferedUpdateInterval([In] int hLMXServerHandle, [In] int lUpdateInterval);
+        // The events of the two source interfaces. The runtime serves each through the provider
+        // that the event interface's ComEventInterface attribute names.
+        public virtual extern event _ILMXProxyServerEvents_OnDataChangeEventHandler OnDataChange;
+        public virtual extern event _ILMXProxyServerEvents_OnWriteCompleteEventHandler OnWriteComplete;
+        public virtual extern event _ILMXProxyServerEvents_OperationCompleteEventHandler OperationComplete;
+        public virtual extern event _ILMXProxyServerEvents2_OnBufferedDataChangeEventHandler OnBufferedDataChange;
     }
 
     /// <summary>
