@@ -30,6 +30,7 @@ namespace ElleLix.Diagnostics
 
         public static void LogCustom(int flag, string message) { Write(FlagName(flag), message); }
         public static void LogCustom(int flag, Func<string> message) { Write(FlagName(flag), message()); }
+        public static void LogCustom(string flag, Func<string> message) { Write(flag, message()); }
 
         public static void LogError(string message) { Write("Error", message); }
         public static void LogError(Func<string> message) { Write("Error", message()); }

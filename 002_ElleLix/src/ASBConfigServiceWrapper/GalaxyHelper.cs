@@ -25,9 +25,7 @@ namespace ElleLix.ASBConfigServiceWrapper
             // to the actual GUID before checking if the guid is valid.
             // Send in the information if it is not a valid guid we know it's not a ModernApp. 
             char c = Convert.ToChar(intA);
-            // TrimStart strips every leading copy of the first character, not only one, so
-            // repeated leading characters shorten the name further.
-            string renameTo = galaxyname.TrimStart(galaxyname[0]);
+            string renameTo = galaxyname.Substring(1);
             renameTo = renameTo.Insert(0, c.ToString());
 
             if (Guid.TryParse(renameTo, out var g))

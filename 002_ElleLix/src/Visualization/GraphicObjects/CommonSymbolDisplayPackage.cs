@@ -215,7 +215,7 @@ namespace ElleLix.Visualization.GraphicObjects
             m_errors.Clear();
             m_ExternalNamespaces.Clear();
             // After this the scratch value is released, so the instance must not be used again.
-            Marshal.ReleaseComObject(scratchMxValue);
+            if (Marshal.IsComObject(scratchMxValue)) Marshal.ReleaseComObject(scratchMxValue);
 
         }
 
@@ -284,9 +284,9 @@ namespace ElleLix.Visualization.GraphicObjects
                 // MxValue arrays are 1-based, so element i+1 fills slot i.
                 mxValueReferenceArray.GetElement(i + 1, veRef);
                 visualElementReferences[i] = new aaVisualElementReference(veRef.GetString(), m_owningAutomationObjectName);
-                Marshal.ReleaseComObject(veRef);
+                if (Marshal.IsComObject(veRef)) Marshal.ReleaseComObject(veRef);
             }
-            Marshal.ReleaseComObject(mxValueReferenceArray);
+            if (Marshal.IsComObject(mxValueReferenceArray)) Marshal.ReleaseComObject(mxValueReferenceArray);
             return visualElementReferences;
         }
 
@@ -930,8 +930,8 @@ namespace ElleLix.Visualization.GraphicObjects
                         value.PutMxReference(mxRef);
                         scratchMxValue.PutElement(index + 1, value);  // Not zero based
                         index += 1;
-                        Marshal.ReleaseComObject(value);
-                        Marshal.ReleaseComObject(mxRef);
+                        if (Marshal.IsComObject(value)) Marshal.ReleaseComObject(value);
+                        if (Marshal.IsComObject(mxRef)) Marshal.ReleaseComObject(mxRef);
                     }
                 }
             }
@@ -1155,7 +1155,7 @@ namespace ElleLix.Visualization.GraphicObjects
                             veRef += ", ";
                         }
                         veRef += reference;
-                        Marshal.ReleaseComObject(value);
+                        if (Marshal.IsComObject(value)) Marshal.ReleaseComObject(value);
                     }
                 }
 
@@ -1349,7 +1349,7 @@ namespace ElleLix.Visualization.GraphicObjects
                         m_thumbnailandPreviewSaved = false;
                         // After a duplicate has been saved, the flag is cleared so the next save
                         // is not treated as a duplicate.
-                        SaveGraphicDefinition(ref hGraphicDefinition, mxValue, true, true, "Set Handler");
+                        SaveGraphicDefinition(ref hGraphicDefinition, mxValue, true, duplicating, "Set Handler");
                         if (hDuplicating.shPrimitiveId > 0)
                         {
                             try
@@ -1400,7 +1400,7 @@ namespace ElleLix.Visualization.GraphicObjects
                             {
                                 m_errors.Add(warn);
                             }
-                            Marshal.ReleaseComObject(indexval);
+                            if (Marshal.IsComObject(indexval)) Marshal.ReleaseComObject(indexval);
                         }
                     }
                     // Copy the list of runtime dependencies
@@ -1425,7 +1425,7 @@ namespace ElleLix.Visualization.GraphicObjects
                             {
                                 packageSite.AddRuntimeDependency(filenameLocation, "QuickScript2 Library");
                             }
-                            Marshal.ReleaseComObject(indexval);
+                            if (Marshal.IsComObject(indexval)) Marshal.ReleaseComObject(indexval);
                         }
                         // Put it back
                         m_packageSite.SetAttribute(ref hRuntimeDependencies, scratchMxValue);
@@ -1438,7 +1438,7 @@ namespace ElleLix.Visualization.GraphicObjects
                 }
             }
             // Cleanup
-            Marshal.ReleaseComObject(mxValue);
+            if (Marshal.IsComObject(mxValue)) Marshal.ReleaseComObject(mxValue);
             aaGraphicContainer.IsTagValidationRequired = isTagValidationRequired;
             return string.Empty;
 
@@ -1582,7 +1582,7 @@ namespace ElleLix.Visualization.GraphicObjects
                             {
                                 m_errors.Add(warn);
                             }
-                            Marshal.ReleaseComObject(indexval);
+                            if (Marshal.IsComObject(indexval)) Marshal.ReleaseComObject(indexval);
                         }
                     }
                 }

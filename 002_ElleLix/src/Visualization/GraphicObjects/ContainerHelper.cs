@@ -478,8 +478,7 @@ namespace ElleLix.Visualization.GraphicObjects
 
         /// <summary>
         /// Gives each manifest reference a position in veReferences, matched case-insensitively and
-        /// added if missing. The stored entries carry a "Symbol:" prefix while the lookup compares
-        /// the bare reference, so repeated calls append again instead of matching.
+        /// added if missing.
         /// </summary>
         public void GenerateIdsForIncludedVisualElements(ArrayList veReferences)
         {
@@ -495,7 +494,7 @@ namespace ElleLix.Visualization.GraphicObjects
 
                         for (int i = 0; i < veReferences.Count; i++)
                         {
-                            if (string.Compare(reference, (string)veReferences[i], true) == 0)
+                            if (string.Compare("Symbol:" + reference, (string)veReferences[i], true) == 0)
                             {
                                 listIndex = i;
                                 break;
