@@ -167,7 +167,7 @@ namespace ElleLix.Visualization.Client.Application
         public static (bool isValid, string identifier, string typeName, string typeNamespace, string assemblyName, bool isWinformsControl) ParseDisplayTypeIdentifier(string displayTypeIdentifier)
         {
             // Only null throws here. Empty or malformed text returns the invalid tuple instead.
-            ThrowHelper.ThrowIfArgumentNull<string>(nameof(displayTypeIdentifier), displayTypeIdentifier);
+            ThrowHelper.ThrowIfArgumentNull<string>(displayTypeIdentifier, nameof(displayTypeIdentifier));
 
             string[] bothString = displayTypeIdentifier.Split(new[] { PrefixSeparator }, StringSplitOptions.None);
 

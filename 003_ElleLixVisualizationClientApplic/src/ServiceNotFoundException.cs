@@ -50,6 +50,7 @@ namespace ElleLix.Visualization.Client.Application
 
         private ServiceNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+            serviceName = info.GetString("ServiceName");
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace ElleLix.Visualization.Client.Application.Model
             Screens.Add(new Screen(this)
                 {
                     Name = Resources.InitialScreen_Name, 
-                    HasTaskbar = DeviceType == ScreenProfileDeviceType.Desktop
+                    HasTaskbar = DeviceType == ScreenProfileDeviceType.StandardMonitor
                 });
         }
 
@@ -95,6 +95,7 @@ namespace ElleLix.Visualization.Client.Application.Model
             return new XElement(
                 "Profile", 
                 Screens.Select(s => s.Serialize()),
+                new XAttribute("Name", Name),
                 new XAttribute("DeviceType", DeviceType.ToString()));
         }
 
