@@ -36,7 +36,7 @@ namespace ElleLix.Visualization.Client.Application
       {
          // This is the only constructor that marks content as missing. Layout and NavigationModel
          // stay null here.
-         Display = new Display() { Name = missingContent };
+         Display = new Model.Display() { Name = missingContent };
          Display.XamlElement = isMissingLayout ? MissingTopLevelLayoutXaml : MissingContentXaml;
          IsMissingContent = true;
       }
@@ -45,7 +45,7 @@ namespace ElleLix.Visualization.Client.Application
       /// Constructs the content infor for a XAML Display
       /// </summary>
       /// <param name="display">the Display object to provide XAML and resources</param>
-      public ContentInfo(Display display)
+      public ContentInfo(Model.Display display)
       {
          Display = display;
       }
@@ -118,7 +118,7 @@ namespace ElleLix.Visualization.Client.Application
       /// </summary>
       /// <seealso cref="Display"/>
       /// <seealso cref="ILayoutContentInfo"/>
-      public Display Display
+      public Model.Display Display
       {
          get;
       }

@@ -171,7 +171,7 @@ namespace ElleLix.Visualization.Client.Application
                 // A pane is returned only when the content has no layout of its own. In that case
                 // the content is shown in a generated single-pane layout instead of running layout
                 // default actions.
-                var pane = CreateSinglePaneDefaultDynamicLayout(parameters, layout, contentInfo);
+                var pane = CreateSinglePaneDefaultDynamicLayout(parameters, ref layout, contentInfo);
                 // Layout options are applied after the generated layout exists, so they also apply
                 // to the wrapper layout.
                 OverrideLayoutDefaults(layout, parameters.LayoutOptions);
@@ -856,7 +856,7 @@ namespace ElleLix.Visualization.Client.Application
             ThrowHelper.ThrowIfArgumentNullOrWhiteSpace(parameters.Content, "Content");
 
             (ContentInfo contentInfo, Screen screen, Layout layout) = this.GetLayoutAndContentInfo(parameters);
-            var pane = CreateSinglePaneDefaultDynamicLayout(parameters, layout, contentInfo);
+            var pane = CreateSinglePaneDefaultDynamicLayout(parameters, ref layout, contentInfo);
             OverrideLayoutDefaults(layout, parameters.LayoutOptions);
             var window = this.WindowManager.CreateWindowForLayout(layout, contentInfo.NavigationModel, screen, parameters.LayoutId);
             SynchronizationContext layoutUiContext = null;
@@ -937,7 +937,7 @@ namespace ElleLix.Visualization.Client.Application
             window.SetPosition(restoredBounds);
         }
 
-        private static ContentPane CreateSinglePaneDefaultDynamicLayout(ShowOnScreenParameters parameters, Layout layout, ContentInfo contentInfo)
+        private static ContentPane CreateSinglePaneDefaultDynamicLayout(ShowOnScreenParameters parameters, ref Layout layout, ContentInfo contentInfo)
         {
             if (layout is null)
             {
@@ -2056,7 +2056,7 @@ namespace ElleLix.Visualization.Client.Application
                         owningObject = string.Empty;
                     }
 
-                    var createdDisplay = new View.Display(display, null, window, this.app, null, contentOverrides: parameters.ContentOverrides, contentDisplayName: parameters.ContentDisplayName, owningObject: owningObject);
+                    var createdDisplay = new View.Display(display, null, window, this.app, null, contentOverrides: parameters.ContentOverrides, displayName: parameters.ContentDisplayName, owningObject: owningObject);
                     if (!string.IsNullOrEmpty(parameters.PanePath))
                     {
                         // A display placed through a pane path is marked as filled by a layout.
@@ -2675,7 +2675,7 @@ namespace ElleLix.Visualization.Client.Application
         {
             // With a display, only that display is cleared from its own pane by its display name.
             // Otherwise the source is a layout, and it is cleared from the pane hosting it.
-            var display = App.GetDisplay(source);
+            var display = View.App.GetDisplay(source);
 
             // display would be null in case of designer
             if (display != null)

@@ -33,7 +33,7 @@ internal sealed class WindowManager : IWindowManager
 {
     #region Data Members
 
-    private readonly App app;
+    private readonly View.App app;
     private readonly ConcurrentDictionary<string, LayoutInfo> layouts = 
         new ConcurrentDictionary<string, LayoutInfo>(StringComparer.CurrentCultureIgnoreCase);
 
@@ -43,7 +43,7 @@ internal sealed class WindowManager : IWindowManager
 
     #region Constructors and Destructors
 
-    public WindowManager(App app)
+    public WindowManager(View.App app)
     {
         this.app = app;
     }
@@ -329,7 +329,7 @@ internal sealed class WindowManager : IWindowManager
         // Replaces any null reservation made under the same id.
         layouts[layoutId] = new LayoutInfo(layout, navigationModel, window, screen, suppressThemeChangedHook);
 
-        App.ThreadMainWindow = window;
+        View.App.ThreadMainWindow = window;
     }
 
     /// <summary>

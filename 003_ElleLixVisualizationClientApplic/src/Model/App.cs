@@ -341,9 +341,9 @@ namespace ElleLix.Visualization.Client.Application.Model
                 // Add all assemblies from SharedLibs and AcfSharedLibs directory into a list
                 if (Directory.Exists(acfSharedLibsPath))
                 {
-                    sharedLibsAssemblies =
+                    sharedLibsAssemblies = (sharedLibsAssemblies ?? new List<Tuple<string, string>>()).Concat(
                         Directory.GetFiles(acfSharedLibsPath, "*.dll", SearchOption.AllDirectories)
-                            .Select(file => new Tuple<string, string>(file, AssemblyName.GetAssemblyName(file).FullName)).ToList();
+                            .Select(file => new Tuple<string, string>(file, AssemblyName.GetAssemblyName(file).FullName))).ToList();
                 }
             }
 
@@ -744,7 +744,7 @@ namespace ElleLix.Visualization.Client.Application.Model
         /// <returns> A ViewApp instance. </returns>
         public static App Load(string path = null, string viewAppPath = null)
         {
-            stopwatch = new Stopwatch();
+            stopwatch = Stopwatch.StartNew();
 
             string[] args = Environment.GetCommandLineArgs();
             // The switch is matched case-insensitively anywhere on the command line. In that mode
@@ -930,7 +930,7 @@ namespace ElleLix.Visualization.Client.Application.Model
             {
                 // Without the factory service the profile is not loaded and false is returned;
                 // nothing is thrown.
-                var dataLoader = HostConfiguration.DependencyResolver.GetService<IConfigurationDataLoaderFactory>()?.CreateLoader();
+                var dataLoader = HostConfiguration.DependencyResolver?.GetService<IConfigurationDataLoaderFactory>()?.CreateLoader();
                 if(dataLoader != null)
                     stream = dataLoader.LoadContent(selectedProfileName, ContentCategory.ScreenProfile);
                 else

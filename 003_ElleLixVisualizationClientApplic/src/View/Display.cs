@@ -413,7 +413,7 @@ namespace ElleLix.Visualization.Client.Application.View
         /// <param name="hostPane">The pane that contains the display</param>
         public void OnAddToPane(ContentPane hostPane)
         {
-            ThrowHelper.ThrowIfArgumentNull(hostPane, "hostPane");
+            ElleLix.Visualization.Client.Common.ThrowHelper.ThrowIfArgumentNull(hostPane, "hostPane");
 
             this.Pane = hostPane;
 
