@@ -192,9 +192,8 @@ namespace GraphicScriptFunctions.Tests
                 Assert.Equal(new object[] { 1, 0, "0", Environment.MachineName.ToLowerInvariant() }, new object[] { Functions.TseQueryRunningOnConsole(),
                     Functions.TseQueryRunningOnClient(), Functions.TseGetClientId(), Functions.TseGetClientNodeName().ToLowerInvariant() });
                 Environment.SetEnvironmentVariable("SSH_CLIENT", "opstation 50000 22");
-                Assert.Equal(new object[] { 0, 1, "opstation" }, new object[] { Functions.TseQueryRunningOnConsole(),
-                    Functions.TseQueryRunningOnClient(), Functions.TseGetClientNodeName() });
-                Assert.NotEqual("0", Functions.TseGetClientId());
+                Assert.Equal(new object[] { 0, 1, "opstation", "50000" }, new object[] { Functions.TseQueryRunningOnConsole(),
+                    Functions.TseQueryRunningOnClient(), Functions.TseGetClientNodeName(), Functions.TseGetClientId() });
             }
             finally
             {

@@ -26,11 +26,14 @@ EXPORT const char *TseGetClientNodeName(void)
     return name;
 }
 
-/* The client id: 0 on the console, else the id of the session this process runs in. */
+/* The client id: 0 on the console, else the client's port, the second word of the value,
+ * which tells one connection of a client from another. */
 EXPORT const char *TseGetClientId(void)
 {
     static char id[32];
-    snprintf(id, sizeof id, "%ld", remote_client() ? (long)getsid(0) : 0L);
+    const char *client = remote_client();
+    const char *port = client ? strchr(client, ' ') : NULL;
+    snprintf(id, sizeof id, "%ld", port ? atol(port + 1) : 0L);
     return id;
 }
 
