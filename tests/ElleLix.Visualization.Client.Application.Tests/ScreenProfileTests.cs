@@ -173,5 +173,27 @@ namespace ElleLix.Visualization.Client.Application.Tests
 
             Assert.Equal(new[] { "Main", "Main", "Lower" }, profile.Screens.Select(s => s.Monitor.Name));
         }
+
+        [Fact]
+        public void Mapper_LooserPass_RanksStackedSiblingsLikeTheirMonitors()
+        {
+            // A tall main screen with two related screens stacked on its right; it lists the lower first.
+            var profile = new ScreenProfile("Stacked");
+            profile.Init();
+            var main = profile.Primary;
+            var upper = new Screen(profile) { Name = "RightUpper" };
+            var lower = new Screen(profile) { Name = "RightLower" };
+            profile.Screens.Add(upper);
+            profile.Screens.Add(lower);
+            Rect mainArea = new Rect(0, 0, 1920, 2160), upperArea = new Rect(1920, 0, 1920, 1080), lowerArea = new Rect(1920, 1080, 1920, 1080);
+            Relate(lower, lowerArea, main, mainArea);
+            Relate(upper, upperArea, main, mainArea);
+            Relate(upper, upperArea, lower, lowerArea);
+            // The monitors on the right are offset, so no alignment matches.
+            var monitors = new[] { Monitor("Primary", mainArea, true), Monitor("Upper", new Rect(1920, 100, 1920, 1080)), Monitor("Lower", new Rect(1920, 1180, 1920, 1080)) };
+            new ScreenMapper(profile, monitors).MapScreensToMonitors();
+
+            Assert.Equal(new[] { "Primary", "Upper", "Lower" }, profile.Screens.Select(s => s.Monitor.Name));
+        }
     }
 }

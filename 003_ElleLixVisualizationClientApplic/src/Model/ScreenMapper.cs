@@ -110,11 +110,12 @@ namespace ElleLix.Visualization.Client.Application.Model
                 // Only free monitors on the same side of the mapped monitor qualify; alignment is
                 // ignored.
                 var candidates = GetCandidates(monitor, relationship);
-                if (candidates.Count != 0)
+                // With several candidates, the screen's rank in its own group picks the
+                // candidate of equal rank; both lists use the same sort key. A screen ranked past
+                // the last candidate takes none in this pass.
+                var candidateIndex = candidates.Count > 1 ? GetCorrectCandidateIndex(unmappedNeighbor, relationship) : 0;
+                if (candidateIndex < candidates.Count)
                 {
-                    // With several candidates, the screen's rank in its own group picks the
-                    // candidate of equal rank; both lists use the same sort key.
-                    var candidateIndex = candidates.Count > 1 ? GetCorrectCandidateIndex(unmappedNeighbor, relationship) : 0;
                     var candidate = candidates.ElementAt(candidateIndex);
                     AddMapping(unmappedNeighbor, candidate);
                     MapMismatchedScreens(unmappedNeighbor);
@@ -154,15 +155,10 @@ namespace ElleLix.Visualization.Client.Application.Model
 
         private List<Screen> GetUnmappedNeighbors(ScreenRelationship relationship)
         {
-            // Contains compares relationship instances by reference; ScreenRelationship doesn't
-            // override Equals.
-            var screens = screensProfile.Screens.Where(s => s.Monitor == null && s.Relationships.Contains(relationship)).ToList();
-            foreach (var screen in screens)
-            {
-                screen.Relationships.AddRange(GetRelationships(screens, screen, true));
-            }
-
-            return screens;
+            // The siblings: unmapped screens related to the same neighbor in the same direction.
+            // They are saved screens, with no monitor area, and hold their relationships already.
+            return screensProfile.Screens.Where(s => s.Monitor == null &&
+                s.Relationships.Any(r => r.Neighbor == relationship.Neighbor && r.Direction == relationship.Direction)).ToList();
         }
 
         private void MapToAvailableMonitors()
