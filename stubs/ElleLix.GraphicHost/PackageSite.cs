@@ -1,7 +1,7 @@
 // Stand-in for the configuration service that hosts a graphic package: the package site (attribute
 // handles by name, values by primitive, attribute and property id, primitive shapes, warnings,
-// runtime dependencies, galaxy graphics), the package host (galaxy paths, element styles, locales;
-// a package-server variant) and the galaxy's stored graphics.
+// runtime dependencies, galaxy graphics), the package host (galaxy paths, element styles, locales,
+// view applications; a package-server variant) and the galaxy's stored graphics.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -233,9 +233,27 @@ namespace ElleLix.GraphicHost
         }
     }
 
-    /// <summary>The configuration service as a package host: galaxy folders under one root.</summary>
-    public class PackageHost : IGalaxyInformation2, IGalaxyConfiguration
+    /// <summary>The configuration service as a package host: galaxy folders under one root. As the
+    /// run-time host it serves the package manager, which resolves the galaxy's view applications.</summary>
+    public class PackageHost : IGalaxyInformation2, IGalaxyConfiguration, IPackageManagerSupport
     {
+        private class PackageManager : IPackageManagerNet
+        {
+            private readonly IDictionary<string, string> m_viewApps;
+
+            public PackageManager(IDictionary<string, string> viewApps)
+            {
+                m_viewApps = viewApps;
+            }
+
+            /// <summary>Gives the path of each view application named; unknown ones are left out.</summary>
+            public void ResolveViewAppReferences(string[] references, out string[] paths, out int result)
+            {
+                paths = references.Where(m_viewApps.ContainsKey).Select(r => m_viewApps[r]).ToArray();
+                result = 0;
+            }
+        }
+
         public PackageHost(string galaxyRoot)
         {
             GalaxyRoot = galaxyRoot;
@@ -261,6 +279,19 @@ namespace ElleLix.GraphicHost
         {
             return LocaleConfiguration;
         }
+
+        /// <summary>The galaxy's view applications: each folder under "ViewApps" of the root, by name.</summary>
+        public IDictionary<string, string> GetViewApps()
+        {
+            string folder = GetPath("ViewApps");
+            return (Directory.Exists(folder) ? Directory.GetDirectories(folder) : new string[0])
+                .ToDictionary(Path.GetFileName, path => path, StringComparer.OrdinalIgnoreCase);
+        }
+
+        public object GetIPackageManagerNet()
+        {
+            return new PackageManager(GetViewApps());
+        }
     }
 
     /// <summary>The package server as host: the definition is edited outside the graphic editor.</summary>
@@ -270,6 +301,7 @@ namespace ElleLix.GraphicHost
         {
             GalaxyName = galaxyName;
             UserId = userId;
+            Configuration.PackageServerNet.PackageServerNet.RegisterGalaxy(galaxyName, GetViewApps());
         }
 
         public string GalaxyName { get; }

@@ -149,6 +149,27 @@ public class GraphicPackageTests
     }
 
     [Fact]
+    public void ViewAppReferencesResolveThroughEitherHost()
+    {
+        string galaxy = Path.Combine(Root, "Galaxy");
+        foreach (string viewApp in new[] { "Plant", "Line2" })
+            Directory.CreateDirectory(Path.Combine(galaxy, "ViewApps", viewApp));
+        string definition = "graphic\nviewapp Plant\nviewapp Nowhere\nviewapp Line2\n";
+        string[] expected = { Path.Combine(galaxy, "ViewApps", "Plant"), Path.Combine(galaxy, "ViewApps", "Line2") };
+
+        PackageSite runtime = Site("TankSymbol", Library, host: new PackageHost(galaxy));
+        using (SymbolPackage package = Package(runtime))
+            Set(package, runtime, "_VisualElementDefinition", definition);
+        Assert.Equal(expected, List(runtime, "_AttributeReferenceList"));
+
+        PackageSite server = Site("$Tank", Instance, template: true, host: new PackageServerHost(galaxy, "Plant", Guid.NewGuid()));
+        server.SetValue("_VisualElementDefinition", PackageSite.Definition(1, Encoding.UTF8.GetBytes(definition)));
+        using (SymbolPackage package = Package(server))
+            package.HandleEvent((short)aaObjectEvent.OnObjectValidate, null);
+        Assert.Equal(expected, List(server, "_AttributeReferenceList"));
+    }
+
+    [Fact]
     public void EditorSaveStoresTheDefinitionAndTakesWarningsAndDependencies()
     {
         PackageSite site = Site("TankSymbol", Library);
