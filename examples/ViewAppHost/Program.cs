@@ -1,6 +1,7 @@
-// Does the host's part for the view-application runtime: a WPF application, the services the
-// runtime asks the dependency resolver for, the view app loaded from the folder named on the
-// command line, and the layout named there shown on the first screen of the screen profile.
+// Does the host's part for the view-application runtime: the startup service, the splash, a WPF
+// application, the services the runtime asks the dependency resolver for, the view app loaded
+// from the folder named on the command line, the layout named there shown on the first screen of
+// the screen profile, and the navigation item the startup context names.
 // Usage: ViewAppHost <view-app folder> <layout name> [startup context]
 using System;
 using System.IO;
@@ -10,12 +11,14 @@ using System.Windows;
 using System.Windows.Threading;
 using ElleLix.Client.HostContracts;
 using ElleLix.Client.MEFHelper;
+using ElleLix.Client.Navigation;
 using ElleLix.Client.ViewApp;
 using ElleLix.Client.ViewApp.CommonTypes;
 using ElleLix.Visualization.Client.Application;
 using ElleLix.Visualization.Client.Common;
 using ElleLix.Visualization.Layout.Runtime;
 using ModelApp = ElleLix.Visualization.Client.Application.Model.App;
+using Splash = ElleLix.Visualization.Client.Application.View.SplashScreen;
 using ViewApp = ElleLix.Visualization.Client.Application.View.App;
 
 namespace ViewAppHost
@@ -32,7 +35,14 @@ namespace ViewAppHost
             }
 
             var folder = Path.GetFullPath(args[0]);
+            if (!ModelApp.Startup(AppDomain.CurrentDomain.BaseDirectory, out var viewAppPath))
+            {
+                return 0;
+            }
+
             var application = new Application();
+            var splash = new Splash();
+            splash.ShowWithTimer();
             MonitorInfo.Monitors = System.Windows.Forms.Screen.AllScreens
                 .Select(s => new MonitorInfo(s.DeviceName, ToRect(s.Bounds), ToRect(s.WorkingArea), s.Primary)).ToList();
 
@@ -40,14 +50,28 @@ namespace ViewAppHost
             ServicesLoader.GetOrAddService<IConfigurationDataLoaderFactory>(typeof(IConfigurationDataLoaderFactory), new FolderLoader(folder));
             ServicesLoader.GetOrAddService<IContentContainerFactory>(typeof(IContentContainerFactory), new EmptyContainerFactory());
 
-            var model = ModelApp.Load(folder);
+            var model = ModelApp.Load(folder, viewAppPath);
+            ServicesLoader.GetOrAddService<INavigationClientExtension>(typeof(INavigationClientExtension), new NavigationClient(model.ViewappRootPath));
             model.MainDispatcher = Dispatcher.CurrentDispatcher;
             var viewApp = new ViewApp(model, StartupMode.LiveMode, show: false);
-            viewApp.SetAppStartupContext(args.Length > 2 ? args[2] : null);
             viewApp.Show();
 
+            // The layout is shown under its own name as its id, which navigation items name.
             var showContent = (ShowContentService)viewApp.GetService(typeof(ShowContentService));
-            showContent.ShowOnScreen(new ShowOnScreenParameters { Content = args[1] });
+            try
+            {
+                showContent.ShowOnScreen(new ShowOnScreenParameters { Content = args[1], LayoutId = args[1] });
+            }
+            catch (ShowContentException ex)
+            {
+                splash.ShowErrorMessage(ex.Message, args[1]);
+                return 1;
+            }
+
+            splash.CloseByTimer();
+            // The startup context selects its item once the layout shows, so its actions find the
+            // layout's panes.
+            viewApp.UpdateViewAppContext(args.Length > 2 ? args[2] : null, false, false);
             return application.Run();
         }
 

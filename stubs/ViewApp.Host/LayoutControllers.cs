@@ -110,6 +110,11 @@ namespace ElleLix.Visualization.Layout.ViewModel
         /// </summary>
         public event EventHandler Cleared;
 
+        /// <summary>
+        /// Raised after the pane shows other content or none.
+        /// </summary>
+        public event EventHandler ContentChanged;
+
         public IContentPaneContent Content { get; private set; }
 
         public bool HasContent => this.Content != null;
@@ -128,6 +133,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
             this.Content = content;
             ContentNames.Close(previous);
             content?.OnAddToPane(this.pane);
+            this.ContentChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void ClearContent(string contentName)
@@ -149,6 +155,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
             this.Content = null;
             ContentNames.Close(previous);
             this.Cleared?.Invoke(this, EventArgs.Empty);
+            this.ContentChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void RemoveItem(IEnumerable<string> contentNames)
@@ -360,38 +367,95 @@ namespace ElleLix.Visualization.Layout.Runtime
 
 namespace ElleLix.Visualization.Layout.View
 {
+    using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Data;
+    using ElleLix.Visualization.Layout.ViewModel;
 
     /// <summary>
-    /// Shows a part of a layout (its top-level pane or a slide-in pane); showing a layout's
-    /// top-level pane makes this the layout's view.
+    /// Shows a part of a layout (its top-level pane or a slide-in pane): a ContentPaneView for each
+    /// of its panes, one below the other. Showing a layout's top-level pane makes this the layout's
+    /// view.
     /// </summary>
     public class LayoutRuntimeView : ContentControl
     {
-        private LayoutBase model;
+        public static readonly DependencyProperty ModelProperty = DependencyProperty.Register(
+            nameof(Model), typeof(LayoutBase), typeof(LayoutRuntimeView), new PropertyMetadata(null, OnModelChanged));
 
         public LayoutBase Model
         {
-            get
+            get { return (LayoutBase)this.GetValue(ModelProperty); }
+            set { this.SetValue(ModelProperty, value); }
+        }
+
+        private static void OnModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (LayoutRuntimeView)d;
+            var model = (LayoutBase)e.NewValue;
+            if (model is TopLevelPane topLevelPane)
             {
-                return this.model;
+                topLevelPane.Layout.View = view;
             }
 
-            set
+            var panes = new StackPanel();
+            foreach (var pane in model?.Layout.GetPanes(p => p.Parent == model) ?? Enumerable.Empty<ContentPaneBase>())
             {
-                this.model = value;
-                if (value is TopLevelPane topLevelPane)
-                {
-                    topLevelPane.Layout.View = this;
-                }
+                panes.Children.Add(new ContentPaneView(pane));
             }
+
+            view.Content = panes;
         }
     }
 
     /// <summary>
-    /// Shows the content of a pane; its data context is the pane's controller.
+    /// Shows the content of a pane; its data context is the pane's controller. It presents what
+    /// the controller holds now: a nested layout in a view of its own, a display through its
+    /// FrameworkElement, and the items of a multi-content pane one below the other.
     /// </summary>
     public class ContentPaneView : ContentControl
     {
+        public ContentPaneView(ContentPaneBase pane)
+        {
+            this.DataContext = pane.Controller;
+            if (pane.Controller is SingleContentPaneController single)
+            {
+                single.ContentChanged += (s, e) => this.Present();
+            }
+            else
+            {
+                ((MultiContentPaneController)pane.Controller).ItemsChanged += (s, e) => this.Present();
+            }
+
+            this.Present();
+        }
+
+        private void Present()
+        {
+            var content = (this.DataContext as ISingleContentPaneController)?.Content;
+            var items = this.Content as StackPanel;
+            BindingOperations.ClearBinding(this, ContentProperty);
+            this.Content = null;
+            if (this.DataContext is MultiContentPaneController multi)
+            {
+                // The items' views are kept, so a display's element is never in two views.
+                items = items ?? new StackPanel();
+                var views = items.Children.OfType<ContentPaneView>().ToList();
+                items.Children.Clear();
+                foreach (var item in multi.Items)
+                {
+                    items.Children.Add(views.FirstOrDefault(v => v.DataContext == item.Pane.Controller) ?? new ContentPaneView(item.Pane));
+                }
+
+                this.Content = items;
+            }
+            else if (content is Model.Layout layout)
+            {
+                this.Content = new LayoutRuntimeView { Model = layout.TopLevelPane };
+            }
+            else if (content != null)
+            {
+                this.SetBinding(ContentProperty, new Binding("FrameworkElement") { Source = content });
+            }
+        }
     }
 }

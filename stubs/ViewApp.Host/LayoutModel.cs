@@ -69,6 +69,11 @@ namespace ElleLix.Visualization.Layout.Model
         string OwningObject { get; }
 
         bool OverrideChildContentsOwningObject { get; }
+
+        /// <summary>
+        /// The navigation model the layout was loaded with.
+        /// </summary>
+        object LayoutNavigationModel { get; }
     }
 
     /// <summary>

@@ -31,6 +31,14 @@ namespace ElleLix.Client.Navigation
     public class NavigationItem
     {
         public string Name { get; set; }
+
+        /// <summary>
+        /// The id of the shown layout whose panes the item's actions address; null for a layout's
+        /// own navigation.
+        /// </summary>
+        internal string LayoutId { get; set; }
+
+        internal IList<NavigationAction> Actions { get; } = new List<NavigationAction>();
     }
 
     /// <summary>
@@ -157,6 +165,8 @@ namespace ElleLix.Client.Navigation.Action
             var parameters = Activator.CreateInstance(parametersType);
             Set(parameters, "Content", action.Value);
             Set(parameters, "Pane", paneName);
+            // A path such as "Host\Inner" addresses a pane of the layout shown in pane Host.
+            Set(parameters, "PanePath", paneName?.IndexOf(PathUtil.Separator) >= 0 ? paneName : null);
             Set(parameters, "Name", name);
             Set(parameters, "OwningObject", owningObject);
             Set(parameters, "LayoutId", actionParameters.TryGetValue("LayoutId", out object layoutId) ? layoutId as string : null);
