@@ -40,10 +40,13 @@ namespace ElleLix.Client.Navigation
 
         public void LoadViewAppNavigationByContext(string context)
         {
-            this.viewAppNavigation = this.LoadNavigationModel(Path.Combine(this.viewAppRootPath, "ViewApp", "App.aaNav"), null);
-            this.Select(context);
+            this.UpdateViewAppNavigationContext(context, true);
         }
 
+        /// <summary>
+        /// Executes the actions of the item named by the context, or of the first item when the
+        /// context is empty; the view app's navigation is read first when asked or not read yet.
+        /// </summary>
         public void UpdateViewAppNavigationContext(string context, bool isReloadNavigation)
         {
             if (this.viewAppNavigation == null || isReloadNavigation)
@@ -51,7 +54,18 @@ namespace ElleLix.Client.Navigation
                 this.viewAppNavigation = this.LoadNavigationModel(Path.Combine(this.viewAppRootPath, "ViewApp", "App.aaNav"), null);
             }
 
-            this.Select(context);
+            var item = string.IsNullOrEmpty(context)
+                ? this.viewAppNavigation.Items.FirstOrDefault()
+                : this.viewAppNavigation.Items.FirstOrDefault(i => string.Equals(i.Name, context, StringComparison.OrdinalIgnoreCase));
+            if (item == null && !string.IsNullOrEmpty(context))
+            {
+                throw new NavigationException("The view app's navigation has no item '" + context + "'.");
+            }
+
+            foreach (var action in item?.Actions ?? new List<NavigationAction>())
+            {
+                action.Execute(new ActionParameters { ["LayoutId"] = item.LayoutId });
+            }
         }
 
         public IEnumerable<NavigationAction> GetActions(NavigationItem navigationItem)
@@ -158,26 +172,6 @@ namespace ElleLix.Client.Navigation
                     };
                 default:
                     throw new NavigationException("Unknown navigation action '" + action.Name.LocalName + "'.");
-            }
-        }
-
-        /// <summary>
-        /// Executes the actions of the item named by the context, or of the first item when the
-        /// context is empty.
-        /// </summary>
-        private void Select(string context)
-        {
-            var item = string.IsNullOrEmpty(context)
-                ? this.viewAppNavigation.Items.FirstOrDefault()
-                : this.viewAppNavigation.Items.FirstOrDefault(i => string.Equals(i.Name, context, StringComparison.OrdinalIgnoreCase));
-            if (item == null && !string.IsNullOrEmpty(context))
-            {
-                throw new NavigationException("The view app's navigation has no item '" + context + "'.");
-            }
-
-            foreach (var action in item?.Actions ?? new List<NavigationAction>())
-            {
-                action.Execute(new ActionParameters { ["LayoutId"] = item.LayoutId });
             }
         }
     }
