@@ -61,8 +61,9 @@ namespace ElleLix.MxAccess {
             remove {
                 lock (this) {
                     // The count is taken before RemoveAt. A value of 1 means the list has just
-                    // become empty.
-                    int helpercount = m_aEventSinkHelpers.Count;
+                    // become empty. With no list yet, or none since the last sink went, there is
+                    // nothing to remove.
+                    int helpercount = m_aEventSinkHelpers == null ? 0 : m_aEventSinkHelpers.Count;
                     for (int i = 0; i < helpercount; i++) {
                         _ILMXProxyServerEvents2_SinkHelper tempSinkHelper = (_ILMXProxyServerEvents2_SinkHelper)m_aEventSinkHelpers[i];
                         // A sink holds only the delegate it was created for. A null here marks a
@@ -155,7 +156,7 @@ namespace ElleLix.MxAccess {
             }
             remove {
                 lock (this) {
-                    int helpercount = m_aEventSinkHelpers.Count;
+                    int helpercount = m_aEventSinkHelpers == null ? 0 : m_aEventSinkHelpers.Count;
                     for (int i = 0; i < helpercount; i++) {
                         _ILMXProxyServerEvents_SinkHelper tempSinkHelper = (_ILMXProxyServerEvents_SinkHelper)m_aEventSinkHelpers[i];
                         if ((tempSinkHelper.m_OperationCompleteDelegate != null) && (tempSinkHelper.m_OperationCompleteDelegate.Equals(value))) {
@@ -190,7 +191,7 @@ namespace ElleLix.MxAccess {
             }
             remove {
                 lock (this) {
-                    int helpercount = m_aEventSinkHelpers.Count;
+                    int helpercount = m_aEventSinkHelpers == null ? 0 : m_aEventSinkHelpers.Count;
                     for (int i = 0; i < helpercount; i++) {
                         _ILMXProxyServerEvents_SinkHelper tempSinkHelper = (_ILMXProxyServerEvents_SinkHelper)m_aEventSinkHelpers[i];
                         if ((tempSinkHelper.m_OnWriteCompleteDelegate != null) && (tempSinkHelper.m_OnWriteCompleteDelegate.Equals(value))) {
@@ -223,7 +224,7 @@ namespace ElleLix.MxAccess {
             }
             remove {
                 lock (this) {
-                    int helpercount = m_aEventSinkHelpers.Count;
+                    int helpercount = m_aEventSinkHelpers == null ? 0 : m_aEventSinkHelpers.Count;
                     for (int i = 0; i < helpercount; i++) {
                         _ILMXProxyServerEvents_SinkHelper tempSinkHelper = (_ILMXProxyServerEvents_SinkHelper)m_aEventSinkHelpers[i];
                         if ((tempSinkHelper.m_OnDataChangeDelegate != null) && (tempSinkHelper.m_OnDataChangeDelegate.Equals(value))) {

@@ -52,6 +52,9 @@ namespace ElleLix.MxAccess.Tests
         {
             var events = Provider<_ILMXProxyServerEvents_Event>();
             var got = new List<string>();
+            // Removing before any sink was added changes nothing.
+            events.OnWriteComplete -= (int h, int i, ref MXSTATUS_PROXY[] status) => got.Add("never");
+            events.OperationComplete -= (int h, int i, ref MXSTATUS_PROXY[] status) => got.Add("never");
             events.OnWriteComplete += (int h, int i, ref MXSTATUS_PROXY[] status) => got.Add($"write {h} {i} {status[0].category}");
             events.OperationComplete += (int h, int i, ref MXSTATUS_PROXY[] status) => got.Add($"operation {h} {i} {status[0].category}");
             var (hServer, hItem) = AdvisedItem(false);
@@ -98,10 +101,12 @@ namespace ElleLix.MxAccess.Tests
             var (hServer, hItem) = AdvisedItem(buffered);
             Action write = () => ((ILMXProxyServer5)server).Write(hServer, hItem, log.Count, 0);
 
+            change.RemoveEventHandler(provider, a);
             change.AddEventHandler(provider, a);
             change.AddEventHandler(provider, b);
             change.RemoveEventHandler(provider, a);
             write();
+            change.RemoveEventHandler(provider, b);
             change.RemoveEventHandler(provider, b);
             write();
             change.AddEventHandler(provider, a);
