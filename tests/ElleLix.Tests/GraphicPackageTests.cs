@@ -185,6 +185,15 @@ public class GraphicPackageTests
         Assert.Equal(1, GDCConfig.OperatingMode);
         Assert.Equal(new[] { "Pump is missing" }, site.Warnings);
         Assert.Equal(new[] { "Math.dll" }, site.RuntimeDependencies);
+
+        // An editor save of an empty value fails to load; the next change is compiled still.
+        using (SymbolPackage package = Package(site))
+        {
+            AttributeHandle handle = site.GetAttributeHandle("_GraphicDefinitionInternal");
+            package.SetHandler(ref handle, new MxValueClass());
+            Set(package, site, "_VisualElementDefinition", "graphic\nattr Tank9.Temp\n");
+        }
+        Assert.Equal(new[] { "Tank9.Temp" }, List(site, "_AttributeReferenceList"));
     }
 
     [Fact]

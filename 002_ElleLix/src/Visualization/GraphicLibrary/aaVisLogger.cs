@@ -74,9 +74,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                 if (subkey != null)
                 {
                     int value = 0;
-                    // A registry value that is not a DWORD makes the int cast throw out of the
-                    // logging call.
-                    value = ((value = (int)(subkey.GetValue("LogInternalDiagnostics", value))) > 0) ? 1 : 0;
+                    // A registry value that is not a DWORD leaves logging off.
+                    value = ((value = (subkey.GetValue("LogInternalDiagnostics", value) as int? ?? 0)) > 0) ? 1 : 0;
                     m_logInternalDiagnostics = (value > 0) ? true : false;
                 }
 			}

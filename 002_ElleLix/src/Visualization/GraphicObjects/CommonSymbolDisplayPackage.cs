@@ -1434,6 +1434,7 @@ namespace ElleLix.Visualization.GraphicObjects
                 }
                 catch (Exception ex)
                 {
+                    m_suspendVisualElementDefinitionSetHandler = false;
                     Logger.LogError(m_graphicName + ": SetHandler for _VisualElementDefinitionChanged - " + ex.Message);
                 }
             }
@@ -1497,9 +1498,11 @@ namespace ElleLix.Visualization.GraphicObjects
             mxValue.GetCustomStructVB(out graphicDefinitionGuid, ref graphicDefinition);
 
             aaVisualElementReference[] originalTopLevelVERefs = GetTopLevelVisualElementReferences();
-            ContainerHelper containerHelper = new ContainerHelper(m_graphicName, m_owningAutomationObjectName, m_containerType, m_packageSite, false, originalTopLevelVERefs, false);
-            containerHelper.Load(graphicDefinition, null);
-            containerHelper.GetSymbolSize(out sizeMode, out width, out height);
+            using (ContainerHelper containerHelper = new ContainerHelper(m_graphicName, m_owningAutomationObjectName, m_containerType, m_packageSite, false, originalTopLevelVERefs, false))
+            {
+                containerHelper.Load(graphicDefinition, null);
+                containerHelper.GetSymbolSize(out sizeMode, out width, out height);
+            }
         }
 
         public EPACKAGESTATUS Validate()
