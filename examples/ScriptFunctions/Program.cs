@@ -24,7 +24,7 @@ namespace ScriptFunctions
             // ALSA must see the null device before the first SoundPlayer, so this comes first.
             Env("ALSA_CONFIG_PATH", "alsa.conf", "pcm.!default { type null }\n");
             tags = Env("INTOUCH_TAGS", "tags.txt", "Msg=Batch 7 started\n$Window.WindowViewer=Viewer\n");
-            Env("INTOUCH_INI", "intouch.ini", "[InTouch]\nApplicationDirectory=" + work + "\nHomeWindows=Overview\n[Sound]\nAlert=" + Path.Combine(work, "alert.wav") + "\n");
+            Env("INTOUCH_INI", "intouch.ini", "[InTouch]\nApplicationDirectory=" + work + "\nHomeWindows=Overview\n[sounds]\nAlarm=" + Path.Combine(work, "alert.wav") + "\n");
             Env("INTOUCH_USERS", "users.txt", "operator:secret:PLANT:Operator,Viewer:Operators:active\n"
                 + "admin:root1:PLANT:Admin:Administrators:locked\n" + Environment.UserName + "::LOCAL:Viewer:Users:active\n");
             Environment.SetEnvironmentVariable("USERPROFILE", work);

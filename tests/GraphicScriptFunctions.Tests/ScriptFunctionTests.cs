@@ -111,7 +111,7 @@ namespace GraphicScriptFunctions.Tests
         }
 
         [Fact]
-        public void PlaySoundPlaysAWavFileAndTakesOtherNamesAsTheAlertSoundElseFromWinIniAndStopsOnEmpty()
+        public void PlaySoundPlaysAWavFileAndTakesOtherNamesFromTheSoundsSectionElseFromTheApplicationDirectoryAndStopsOnEmpty()
         {
             // Only the sync flag is played here: under Mono, flags 1 and 9 (LoadAsync then Play)
             // load the same player twice at once on pool threads, which can end the process.
@@ -120,18 +120,18 @@ namespace GraphicScriptFunctions.Tests
             Assert.True(sound.Fed());
 
             var alert = rt.Feed("alert.wav");
-            File.WriteAllText(rt.Ini, "[Sound]\nAlert=" + alert.Path + "\n");
+            File.WriteAllText(rt.Ini, "[sounds]\nAlarm=" + alert.Path + "\n");
             Functions.PlaySound("", 0);
             Assert.False(alert.Fed(500));
             alert = rt.Feed("alert2.wav");
-            File.WriteAllText(rt.Ini, "[Sound]\nAlert=" + alert.Path + "\n");
+            File.WriteAllText(rt.Ini, "[sounds]\nAlarm=" + alert.Path + "\n");
             Functions.PlaySound("Alarm", 0);
             Assert.True(alert.Fed());
 
-            var fromWinIni = rt.Feed("fromwinini.wav");
+            var fromWinIni = rt.Feed("Alarm.wav");
             File.WriteAllText(rt.Ini, "");
             // The code joins USERPROFILE and "\\windows\\win.ini" as one name, which is one file here.
-            File.WriteAllText(Environment.GetEnvironmentVariable("USERPROFILE") + "\\windows\\win.ini", "[Intouch]\nApplicationDirectory=" + fromWinIni.Path + "\n");
+            File.WriteAllText(Environment.GetEnvironmentVariable("USERPROFILE") + "\\windows\\win.ini", "[Intouch]\nApplicationDirectory=" + rt.Dir + "\n");
             Functions.PlaySound("Alarm", 0);
             Assert.True(fromWinIni.Fed());
         }

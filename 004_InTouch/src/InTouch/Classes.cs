@@ -369,9 +369,9 @@ namespace InTouch
                 //  alert = c:\intouch\alert.wav
 
                 global::System.Text.StringBuilder buffer = new global::System.Text.StringBuilder(1000);
-                // First this reads the Alert entry from the Sound section.
-                Misc.wwGetProfileString("Sound", "Alert", "", buffer, 1000);
-                // Only when no Alert sound is configured does it try a user-profile win.ini.
+                // First this reads the name's entry from the sounds section.
+                Misc.wwGetProfileString("sounds", Filename, "", buffer, 1000);
+                // Only when no sound is configured for the name does it try a user-profile win.ini.
                 if (buffer.Length == 0)
                 {
                     // is there Intouch Application Directory Defined
@@ -388,8 +388,13 @@ namespace InTouch
                         // For example, a profile of C:\Users\op gives C:\Users\op\windows\win.ini.
                         x = x + "\\windows\\win.ini";
                         // This reads the ApplicationDirectory value into the same buffer. If it is
-                        // found, that directory string becomes the sound path.
+                        // found, the sound path is the name's .wav file in that directory.
                         Misc.GetPrivateProfileString("Intouch", "ApplicationDirectory", "", buffer, 1000, x);
+                        if (buffer.Length > 0)
+                        {
+                            String directory = buffer.ToString();
+                            buffer.Clear().Append(global::System.IO.Path.Combine(directory, Filename + ".wav"));
+                        }
                     }
                 }
                 // If there is configured Sound use it.
