@@ -45,17 +45,18 @@ namespace ElleLix.Visualization.Client.Application
       {
          // Double-checked locking. The volatile field lets this unlocked read skip the lock once
          // the instance exists. The second check inside the lock stops two threads from both
-         // creating it.
+         // creating it, and the instance is published only once its settings are read.
          if (configManager == null)
          {
             lock (SyncRoot)
             {
                if (configManager == null)
                {
-                  configManager = new ConfigSettings();
+                  ConfigSettings settings = new ConfigSettings();
 
                   //Initialize config on instance
-                  configManager.InitializeData();
+                  settings.InitializeData();
+                  configManager = settings;
                }
             }
          }

@@ -369,7 +369,8 @@ namespace ElleLix.Visualization.Client.Application
                 try
                 {
                     // If either caught exception occurs, buffer stays null. The MemoryStream
-                    // constructor then throws, and the outer catch returns null.
+                    // constructor then throws, and the outer catch disposes the container and
+                    // returns null.
                     buffer = FileSupport.FuncWithRetry(() => File.ReadAllBytes(navFilePath));
                 }
                 catch (PathTooLongException pathEx)
@@ -405,6 +406,7 @@ namespace ElleLix.Visualization.Client.Application
             catch (Exception navEx)
             {
                 Logger.LogWarning(() => navEx.ToString());
+                container.Dispose();
             }
             return null;
         }

@@ -11,6 +11,7 @@ namespace ElleLix.Visualization.Client.Application
         internal const int WM_GETMINMAXINFO = 0x0024;
         internal const int SC_CLOSE = 0xF060;
         internal const int MF_BYCOMMAND = 0x00000000;
+        internal const int MF_GRAYED = 0x00000001;
 
         [DllImport("user32.dll")]
         internal static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);

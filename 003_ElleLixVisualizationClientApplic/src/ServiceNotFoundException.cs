@@ -21,12 +21,12 @@ namespace ElleLix.Visualization.Client.Application
         }
 
         /// <summary>
-        /// Records the full name of the type's assembly, not of the type itself, and keeps the
-        /// default base message. A null type throws NullReferenceException.
+        /// Records the full name of the missing service type and keeps the default base message. A
+        /// null type throws NullReferenceException.
         /// </summary>
         public ServiceNotFoundException(Type type)
         {
-            serviceName = type.Assembly.FullName;
+            serviceName = type.FullName;
         }
 
         /// <summary>

@@ -160,6 +160,7 @@ namespace ElleLix.Visualization.Client.Application
         /// <param name="screenInfo"> ScreenInfo instance </param>
         public void ShowScreen(ScreenInfo screenInfo)
         {
+            ContentInfo contentInfo = null;
             try
             {
                 ElleLix.Client.CommonUtil.ThrowHelper.ThrowIfArgumentNull(screenInfo, "screenInfo");
@@ -167,7 +168,7 @@ namespace ElleLix.Visualization.Client.Application
                 var parameters = showScreenInfo.Parameters;
                 ElleLix.Client.CommonUtil.ThrowHelper.ThrowIfArgumentNull(parameters, "parameters");
                 ElleLix.Client.CommonUtil.ThrowHelper.ThrowIfArgumentNullOrWhiteSpace(parameters.Content, "Content");
-                (ContentInfo contentInfo, Screen screen, Layout layout) = this.GetLayoutAndContentInfo(parameters);
+                (contentInfo, Screen screen, Layout layout) = this.GetLayoutAndContentInfo(parameters);
                 // A pane is returned only when the content has no layout of its own. In that case
                 // the content is shown in a generated single-pane layout instead of running layout
                 // default actions.
@@ -209,8 +210,6 @@ namespace ElleLix.Visualization.Client.Application
                 {
                     throw new ShowContentException(ShowContentFailReason.ContentNotFound);
                 }
-
-                contentInfo.DisposeNavigationModel();
             }
             catch (OperationCanceledException)
             {
@@ -218,6 +217,10 @@ namespace ElleLix.Visualization.Client.Application
             catch (Exception e)
             {
                 Logger.LogWarning(() => e.ToString());
+            }
+            finally
+            {
+                contentInfo?.DisposeNavigationModel();
             }
         }
 
@@ -367,7 +370,7 @@ namespace ElleLix.Visualization.Client.Application
         /// <returns>List of default content action.</returns>
         private List<NavigationAction> GetLayoutsDefaultContentActions(ContentInfo contentInfo)
         {
-            var navigationItem = contentInfo.NavigationModel.Items.First();
+            var navigationItem = contentInfo.NavigationModel?.Items.FirstOrDefault();
 
             if (navigationItem != null)
             {
@@ -377,7 +380,7 @@ namespace ElleLix.Visualization.Client.Application
                 }
             }
 
-            return null;
+            return new List<NavigationAction>();
         }
 
         /// <summary>
@@ -1136,6 +1139,7 @@ namespace ElleLix.Visualization.Client.Application
             var sourceLayout = this.WindowManager.GetSourceLayout(parameters.Source);
             if (sourceLayout is null)
             {
+                contentInfo.DisposeNavigationModel();
                 return;
             }
 
@@ -1152,6 +1156,7 @@ namespace ElleLix.Visualization.Client.Application
             var rootWindow = this.WindowManager.GetTopWindow(rootLayout);
             if (rootWindow is null)
             {
+                contentInfo.DisposeNavigationModel();
                 return;
             }
 
@@ -1393,10 +1398,14 @@ namespace ElleLix.Visualization.Client.Application
                 {
                     string contentName = parameters.Content;
                     // When a Name is given, its recorded content replaces parameters.Content as
-                    // the item to clear, and the name-to-content entry is removed.
+                    // the item to clear, and the name-to-content entry is removed. A pane whose
+                    // layout records no content under that Name has nothing to clear.
                     if (!string.IsNullOrEmpty(parameters.Name))
                     {
-                        pane.Layout.NameContentMapper.TryRemove(parameters.Name, out contentName);
+                        if (!pane.Layout.NameContentMapper.TryRemove(parameters.Name, out contentName))
+                        {
+                            continue;
+                        }
                     }
 
                     this.ClearPane(pane, contentName);
@@ -1623,10 +1632,10 @@ namespace ElleLix.Visualization.Client.Application
                     case SearchScope.Window:
                         // Window and AllScreens both fall back to the root layout of the window
                         // that holds the source element.
-                        targetLayout = this.WindowManager.GetSourceLayout(parameters.Source).RootLayout;
+                        targetLayout = this.WindowManager.GetSourceLayout(parameters.Source)?.RootLayout;
                         break;
                     case SearchScope.PrimaryScreen:
-                        targetLayout = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName).RootLayout;
+                        targetLayout = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName)?.RootLayout;
                         break;
                 }
 
@@ -1662,7 +1671,7 @@ namespace ElleLix.Visualization.Client.Application
                     // For AllScreens the search order is: the source's root layout, then the
                     // layout on the primary screen, then every other screen ordered by its
                     // ActualScreen name. The first layout that has the pane wins.
-                    var sourceLayout = this.WindowManager.GetSourceLayout(source).RootLayout;
+                    var sourceLayout = this.WindowManager.GetSourceLayout(source)?.RootLayout;
                     if (sourceLayout != null)
                     {
                         targetPane = sourceLayout.FindPane(paneName);
@@ -1670,7 +1679,7 @@ namespace ElleLix.Visualization.Client.Application
 
                     if (targetPane is null)
                     {
-                        targetPane = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName).RootLayout.FindPane(paneName);
+                        targetPane = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName)?.RootLayout?.FindPane(paneName);
                     }
 
                     if (targetPane != null)
@@ -1678,7 +1687,7 @@ namespace ElleLix.Visualization.Client.Application
                         return targetPane;
                     }
 
-                    var otherScreenLayouts = this.TopLayouts.Where(l => l.ActualScreen != primaryScreenName && l.ActualScreen != sourceLayout.ActualScreen).OrderBy(l => l.ActualScreen);
+                    var otherScreenLayouts = this.TopLayouts.Where(l => l.ActualScreen != primaryScreenName && l.ActualScreen != sourceLayout?.ActualScreen).OrderBy(l => l.ActualScreen);
                     foreach (var otherScreenLayout in otherScreenLayouts)
                     {
                         targetPane = otherScreenLayout.RootLayout.FindPane(paneName);
@@ -1690,10 +1699,10 @@ namespace ElleLix.Visualization.Client.Application
 
                     break;
                 case SearchScope.Window:
-                    targetLayout = this.WindowManager.GetSourceLayout(source).RootLayout;
+                    targetLayout = this.WindowManager.GetSourceLayout(source)?.RootLayout;
                     break;
                 case SearchScope.PrimaryScreen:
-                    targetLayout = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName).RootLayout;
+                    targetLayout = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName)?.RootLayout;
                     break;
             }
 
@@ -1725,7 +1734,7 @@ namespace ElleLix.Visualization.Client.Application
                     // "*" pane on any screen is considered.
                     return this.GetPaneForAllScreenSearchScopeForContentType(primaryScreenName, contentType, source);
                 case SearchScope.Window:
-                    targetLayout = this.WindowManager.GetSourceLayout(source).RootLayout;
+                    targetLayout = this.WindowManager.GetSourceLayout(source)?.RootLayout;
                     break;
                 case SearchScope.PrimaryScreen:
                     targetLayout = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName);
@@ -1746,7 +1755,7 @@ namespace ElleLix.Visualization.Client.Application
 
         private ContentPaneBase GetPaneForAllScreenSearchScopeForContentType(string primaryScreenName, string contentType, FrameworkElement source)
         {
-            var sourceLayout = this.WindowManager.GetSourceLayout(source).RootLayout;
+            var sourceLayout = this.WindowManager.GetSourceLayout(source)?.RootLayout;
             var targetPane = this.GetPaneForMatchingContentType(sourceLayout, primaryScreenName, contentType);
             if (targetPane is null)
             {
@@ -1769,7 +1778,7 @@ namespace ElleLix.Visualization.Client.Application
                 targetPane = GetBestMatchingPane(this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName), p => p.ContentTypes == "*");
                 if (targetPane is null)
                 {
-                    var otherScreenLayouts = this.TopLayouts.Where(l => l.ActualScreen != primaryScreenName && l.ActualScreen != sourceLayout.ActualScreen).OrderBy(l => l.ActualScreen);
+                    var otherScreenLayouts = this.TopLayouts.Where(l => l.ActualScreen != primaryScreenName && l.ActualScreen != sourceLayout?.ActualScreen).OrderBy(l => l.ActualScreen);
                     foreach (var otherScreenLayout in otherScreenLayouts)
                     {
                         targetPane = GetBestMatchingPane(otherScreenLayout, p => p.ContentTypes == "*");
@@ -1797,7 +1806,7 @@ namespace ElleLix.Visualization.Client.Application
                 targetPane = GetBestMatchingPane(this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName), p => p.ContentTypes != "*" && p.IsContentTypeAllowedInPane(contentType));
                 if (targetPane is null)
                 {
-                    var otherScreenLayouts = this.TopLayouts.Where(l => l.ActualScreen != primaryScreenName && l.ActualScreen != sourceLayout.ActualScreen).OrderBy(l => l.ActualScreen);
+                    var otherScreenLayouts = this.TopLayouts.Where(l => l.ActualScreen != primaryScreenName && l.ActualScreen != sourceLayout?.ActualScreen).OrderBy(l => l.ActualScreen);
                     foreach (var otherScreenLayout in otherScreenLayouts)
                     {
                         targetPane = GetBestMatchingPane(otherScreenLayout, p => p.ContentTypes != "*" && p.IsContentTypeAllowedInPane(contentType));
@@ -2407,7 +2416,7 @@ namespace ElleLix.Visualization.Client.Application
             IContentPaneContent content = null;
             if (itemId != -1)
             {
-                var controller = targetPane.Controller as IMultiContentPaneController;
+                var controller = targetPane?.Controller as IMultiContentPaneController;
                 // A content id, when present, takes precedence over the numeric item index for
                 // finding the item.
                 if (!string.IsNullOrEmpty(contentId))
@@ -2421,7 +2430,7 @@ namespace ElleLix.Visualization.Client.Application
             }
             else
             {
-                content = (targetPane.Controller as ISingleContentPaneController)?.Content;
+                content = (targetPane?.Controller as ISingleContentPaneController)?.Content;
             }
 
             // The path can only descend through content that is itself a Layout. A display or an
@@ -2466,6 +2475,11 @@ namespace ElleLix.Visualization.Client.Application
             }
 
             ContentPaneBase targetPane = this.GetNamedPane(new ShowInPaneParameters { LayoutId = layoutId, Pane = pane, Source = source, PanePath = panePath });
+            if (targetPane is null)
+            {
+                return;
+            }
+
             AcfWindow targetWindow = this.WindowManager.GetTopWindow(targetPane.Layout);
             // The "$Designer" layout has no window, so its pane is cleared on the caller's thread.
             // Any other layout without a window is left unchanged.
@@ -2503,6 +2517,11 @@ namespace ElleLix.Visualization.Client.Application
             ThrowHelper.ThrowIfArgumentNull(contentNames, "contentNames");
 
             ContentPaneBase targetPane = this.GetNamedPane(new ShowInPaneParameters { LayoutId = layoutId, Pane = pane, Source = null, PanePath = panePath });
+            if (targetPane is null)
+            {
+                return;
+            }
+
             // Panes in a layout without a window are not touched.
             AcfWindow targetWindow = this.WindowManager.GetTopWindow(targetPane.Layout);
 
@@ -2534,6 +2553,11 @@ namespace ElleLix.Visualization.Client.Application
             ThrowHelper.ThrowIfArgumentNull(contentNames, "contentNames");
 
             ContentPaneBase targetPane = this.GetNamedPane(new ShowInPaneParameters { LayoutId = layoutId, Pane = pane, Source = null });
+            if (targetPane is null)
+            {
+                return;
+            }
+
             AcfWindow targetWindow = this.WindowManager.GetTopWindow(targetPane.Layout);
 
             Logger.LogTrace(() => string.Format(CultureInfo.CurrentCulture, ApplicationResources.SortMultiContentPaneContent, pane, layoutId));
@@ -2553,6 +2577,11 @@ namespace ElleLix.Visualization.Client.Application
             }
 
             ContentPaneBase targetPane = this.GetNamedPane(new ShowInPaneParameters { LayoutId = layoutId, Pane = pane, Source = source });
+            if (targetPane is null)
+            {
+                return;
+            }
+
             this.ClearPane(targetPane);
         }
 
@@ -2641,12 +2670,12 @@ namespace ElleLix.Visualization.Client.Application
 
                     break;
                 case SearchScope.Window:
-                    targetLayout = this.WindowManager.GetSourceLayout(parameters.Source).RootLayout;
+                    targetLayout = this.WindowManager.GetSourceLayout(parameters.Source)?.RootLayout;
                     matchingPanes = GetMatchingPanesForHide(parameters, targetLayout);
                     break;
                 case SearchScope.PrimaryScreen:
                     targetLayout = this.TopLayouts.FirstOrDefault(l => l.ActualScreen == primaryScreenName);
-                    matchingPanes = GetMatchingPanesForHide(parameters, targetLayout.RootLayout);
+                    matchingPanes = GetMatchingPanesForHide(parameters, targetLayout?.RootLayout);
                     break;
             }
 
@@ -2779,8 +2808,10 @@ namespace ElleLix.Visualization.Client.Application
                 // name-to-content entry removed before the new pane is used.
                 if (nameMatchingPane != null && nameMatchingPane.Name != targetPane.Name)
                 {
-                    targetLayout.NameContentMapper.TryRemove(name, out string content);
-                    this.ClearPane(nameMatchingPane, content);
+                    if (targetLayout.NameContentMapper.TryRemove(name, out string content))
+                    {
+                        this.ClearPane(nameMatchingPane, content);
+                    }
                 }
             }
 

@@ -397,7 +397,7 @@ internal sealed class WindowManager : IWindowManager
             {
                 chrome.HasCloseButton = false;
                 var hSysMenu = NativeMethods.GetSystemMenu(winInterop.Handle, false);
-                NativeMethods.EnableMenuItem(hSysMenu, NativeMethods.SC_CLOSE, NativeMethods.MF_BYCOMMAND);
+                NativeMethods.EnableMenuItem(hSysMenu, NativeMethods.SC_CLOSE, NativeMethods.MF_BYCOMMAND | NativeMethods.MF_GRAYED);
             }
         };
 

@@ -216,7 +216,7 @@ namespace ElleLix.Visualization.Client.Application.Tests
             stream.Position = 0;
 
             var message = ((ServiceNotFoundException)formatter.Deserialize(stream)).Message;
-            Assert.Contains(typeof(ScreenProfile).Assembly.FullName, message);
+            Assert.Contains("Service '" + typeof(ScreenProfile).FullName + "' was not found.", message);
         }
     }
 }

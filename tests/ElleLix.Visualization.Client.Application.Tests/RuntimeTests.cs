@@ -21,7 +21,7 @@ namespace ElleLix.Visualization.Client.Application.Tests
         [Fact]
         public void LoadContentContainer_SkipsTwoSections_LoadsTheRest()
         {
-            ServicesLoader.GetOrAddService(typeof(IContentContainerFactory), new FakeContainerFactory());
+            var factory = ServicesLoader.GetOrAddService(typeof(IContentContainerFactory), new FakeContainerFactory());
             var path = Path.GetTempFileName();
             using (var writer = new BinaryWriter(File.Create(path)))
             {
@@ -34,10 +34,15 @@ namespace ElleLix.Visualization.Client.Application.Tests
 
             var loaded = (FakeContainer)ContentLoader.LoadContentContainer(path, "Tank1");
             var missing = (FakeContainer)ContentLoader.LoadContentContainer(path + ".none", "Tank1");
+            File.WriteAllBytes(path, new byte[] { 3, 0 });
+            var cutShort = ContentLoader.LoadContentContainer(path, "Tank1");
             File.Delete(path);
 
             Assert.Equal(new[] { "container", "Tank1" }, new[] { loaded.Loaded, loaded.OwningObject });
             Assert.Equal(new string[] { null, null }, new[] { missing.Loaded, missing.OwningObject });
+            // A file that cannot be read gives null, and the container made for it is disposed.
+            Assert.Null(cutShort);
+            Assert.True(factory.Created.Disposed);
         }
 
         [Fact]
@@ -63,7 +68,9 @@ namespace ElleLix.Visualization.Client.Application.Tests
 
         private sealed class FakeContainerFactory : IContentContainerFactory
         {
-            public IContentContainer CreateContentContainer() => new FakeContainer();
+            public FakeContainer Created { get; private set; }
+
+            public IContentContainer CreateContentContainer() => this.Created = new FakeContainer();
 
             public IContentContainer CreateViewappContentContainer() => new FakeContainer();
         }
@@ -86,7 +93,9 @@ namespace ElleLix.Visualization.Client.Application.Tests
 
             public void AddScriptAwareContent(IScriptAware content, string paneName, int contentIndex = -1) { }
 
-            public void Dispose() { }
+            public bool Disposed { get; private set; }
+
+            public void Dispose() => this.Disposed = true;
         }
     }
 }

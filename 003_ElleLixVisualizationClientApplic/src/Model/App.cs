@@ -40,8 +40,9 @@ namespace ElleLix.Visualization.Client.Application.Model
     {
         /// <summary>
         /// Event will be raised when dynamically loaded modules loading completes. 
+        /// Load raises it with the loaded app as sender, so listeners subscribe before Load.
         /// </summary>
-        public event EventHandler DynamicModuleLoadingCompleted;
+        public static event EventHandler DynamicModuleLoadingCompleted;
 
         /// <summary>
         ///   Instance of the dispatcher on which UI is created.
@@ -334,7 +335,7 @@ namespace ElleLix.Visualization.Client.Application.Model
                 {
                     sharedLibsAssemblies =
                         Directory.GetFiles(sharedLibsPath, "*.dll", SearchOption.AllDirectories)
-                            .Select(file => new Tuple<string, string>(file, AssemblyName.GetAssemblyName(file)?.FullName)).ToList();
+                            .Select(file => new Tuple<string, string>(file, GetAssemblyFullName(file))).ToList();
                 }
 
                 var acfSharedLibsPath = System.IO.Path.Combine(baseDirectory, "AcfSharedLibs");
@@ -343,7 +344,7 @@ namespace ElleLix.Visualization.Client.Application.Model
                 {
                     sharedLibsAssemblies = (sharedLibsAssemblies ?? new List<Tuple<string, string>>()).Concat(
                         Directory.GetFiles(acfSharedLibsPath, "*.dll", SearchOption.AllDirectories)
-                            .Select(file => new Tuple<string, string>(file, AssemblyName.GetAssemblyName(file).FullName))).ToList();
+                            .Select(file => new Tuple<string, string>(file, GetAssemblyFullName(file)))).ToList();
                 }
             }
 
@@ -356,6 +357,24 @@ namespace ElleLix.Visualization.Client.Application.Model
             }
 
             return assembly;
+        }
+
+        /// <summary>
+        /// Gets the full name of the assembly in a file; null for a file that is not an assembly,
+        /// such as a native dll.
+        /// </summary>
+        /// <param name="file">The file path.</param>
+        /// <returns>The assembly's full name, or null.</returns>
+        private static string GetAssemblyFullName(string file)
+        {
+            try
+            {
+                return AssemblyName.GetAssemblyName(file).FullName;
+            }
+            catch (BadImageFormatException)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -776,7 +795,7 @@ namespace ElleLix.Visualization.Client.Application.Model
             app.LoadViewAppSettings();
             Logger.LogCustom(CustomFlags.ACFLoad, () => 
             { return string.Format("Loading ViewApp Settings : END - {0} (ms)", stopwatch.ElapsedMilliseconds); });
-            app.DynamicModuleLoadingCompleted?.Invoke(app, EventArgs.Empty);
+            DynamicModuleLoadingCompleted?.Invoke(app, EventArgs.Empty);
             
 
             return app;

@@ -310,7 +310,11 @@ namespace ElleLix.Visualization.Client.Application.View
         if ( this.Layout.KioskMode )
         {
           this.Layout.InitialState = LayoutState.FullScreen;
-          this.ToggleFullScreen();
+          // A window already in full screen (an earlier kiosk layout, or F11) stays there.
+          if ( !this.IsInFullScreen )
+          {
+            this.ToggleFullScreen();
+          }
         }
         else if ( oldLayout.KioskMode )
         {

@@ -38,24 +38,24 @@ namespace ElleLix.Visualization.Client.Application.View
       {
         PaneSplitDirection dir = PaneSplitDirection.None;
 
-        // The mapping is rotated: Right maps to Top, Left to Bottom, Top to Left and Bottom to
-        // Right. Any other Side keeps None.
+        // Each Side maps to the edge of the same name, as the dock site's auto-hide containers
+        // do. Any other Side keeps None.
         switch ( side )
         {
           case Side.Right:
-            dir = PaneSplitDirection.Top;
+            dir = PaneSplitDirection.Right;
             break;
 
           case Side.Left:
-            dir = PaneSplitDirection.Bottom;
-            break;
-
-          case Side.Top:
             dir = PaneSplitDirection.Left;
             break;
 
+          case Side.Top:
+            dir = PaneSplitDirection.Top;
+            break;
+
           case Side.Bottom:
-            dir = PaneSplitDirection.Right;
+            dir = PaneSplitDirection.Bottom;
             break;
         }
 

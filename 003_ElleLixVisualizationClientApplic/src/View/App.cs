@@ -308,6 +308,7 @@ namespace ElleLix.Visualization.Client.Application.View
         public event EventHandler AppUnloaded;
         public event EventHandler Minimized;
         public event EventHandler Maximized;
+        public event EventHandler WindowNormal;
 
         /// <summary>
         ///     Occurs when a window is opened at a given edge.
@@ -1036,7 +1037,7 @@ namespace ElleLix.Visualization.Client.Application.View
 
         internal void RaiseWindowNormal()
         {
-            var handler = this.Maximized;
+            var handler = this.WindowNormal;
             if (handler != null)
             {
                 handler(this, null);
@@ -1138,14 +1139,13 @@ namespace ElleLix.Visualization.Client.Application.View
 
             if (frameworkElement != null)
             {
-                // The first check is made on the grandparent, because the loop takes the parent
-                // once more before testing. The element itself and its direct parent are never
+                // The first check is made on the direct parent; the element itself is never
                 // returned. The result is null when no Window is found in the visual tree.
                 DependencyObject element = VisualTreeHelper.GetParent(frameworkElement);
                 while (window == null && element != null)
                 {
-                    element = VisualTreeHelper.GetParent(element);
                     window = element as Window;
+                    element = VisualTreeHelper.GetParent(element);
                 }
             }
 

@@ -377,24 +377,23 @@ namespace ElleLix.Visualization.Client.Application.View
 
                 if (this.App != null)
                 {
-                    // The App is told of the close before the element is disposed. Element
-                    // disposal only happens when an App is present.
+                    // The App is told of the close before the element is disposed.
                     this.App.OnDisplayClosed(this);
+                }
 
-                    try
+                try
+                {
+                    if (this.FrameworkElement is IDisposable disposableFrameworkElement)
                     {
-                        if (this.FrameworkElement is IDisposable disposableFrameworkElement)
-                        {
-                            // Pass the current context using ThreadSupport in case FrameworkElement is associated with a different context. 
-                            ThreadSupport.Invoke(this.FrameworkElement, new Action(() => disposableFrameworkElement.Dispose()));
-                        }
+                        // Pass the current context using ThreadSupport in case FrameworkElement is associated with a different context. 
+                        ThreadSupport.Invoke(this.FrameworkElement, new Action(() => disposableFrameworkElement.Dispose()));
                     }
-                    catch (Exception ex)
-                    {
-                        // A failure while disposing the element is logged and does not stop the
-                        // rest of the cleanup.
-                        Logger.LogWarning(() => ex.ToString());
-                    }
+                }
+                catch (Exception ex)
+                {
+                    // A failure while disposing the element is logged and does not stop the
+                    // rest of the cleanup.
+                    Logger.LogWarning(() => ex.ToString());
                 }
 
                 // After this, Definition and FrameworkElement are null, and the members below

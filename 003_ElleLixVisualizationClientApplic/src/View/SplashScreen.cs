@@ -187,10 +187,10 @@ namespace ElleLix.Visualization.Client.Application.View
     {
       try
       {
-        if ( this.splashDispatcher != null )
+        if ( this.splashDispatcher != null && !this.splashDispatcher.HasShutdownStarted )
         {
           // The splash view owns the box, and Invoke blocks the caller until the user dismisses
-          // it.
+          // it. Once the splash is closed, the box is shown without an owner.
           this.splashDispatcher.Invoke( () => MessageBox.Show( this.splashScreenView, errorMessage, title ) );
         }
         else
