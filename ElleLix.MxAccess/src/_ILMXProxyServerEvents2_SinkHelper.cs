@@ -15,11 +15,11 @@ namespace ElleLix.MxAccess
         /// Unlike OnDataChange, quality arrives as an object and the data type is passed
         /// explicitly, so values are interpreted through mxDataType.
         /// </summary>
-        public void OnBufferedDataChange(int hLMXServerHandle, int phItemHandle, ElleLix.MxAccess.MxDataType mxDataType, object pvItemValue, object pwItemQuality, object pftItemTimeStamp, ref ElleLix.MxAccess.MXSTATUS_PROXY[] pVarOtherStuf)
+        public void OnBufferedDataChange(int hLMXServerHandle, int phItemHandle, ElleLix.MxAccess.MxDataType mxDataType, object pvItemValue, object pwItemQuality, object pftItemTimeStamp, ref ElleLix.MxAccess.MXSTATUS_PROXY[] pVars)
         {
             if ((this.m_OnBufferedDataChangeDelegate != null))
             {
-                this.m_OnBufferedDataChangeDelegate(hLMXServerHandle, phItemHandle, mxDataType, pvItemValue, pwItemQuality, pftItemTimeStamp, ref pVarOtherStuf);
+                this.m_OnBufferedDataChangeDelegate(hLMXServerHandle, phItemHandle, mxDataType, pvItemValue, pwItemQuality, pftItemTimeStamp, ref pVars);
             }
         }
 
