@@ -35,7 +35,7 @@ namespace ElleLix.MxAccess {
 
             m_ConnectionPointContainer.FindConnectionPoint(ref TmpGUID, out tempConnectionPoint);
 
-            m_ConnectionPoint = (UCOMIConnectionPoint)tempConnectionPoint;
+            m_ConnectionPoint = tempConnectionPoint;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -131,7 +131,7 @@ namespace ElleLix.MxAccess {
 
             m_ConnectionPointContainer.FindConnectionPoint(ref TmpGUID, out tempConnectionPoint);
 
-            m_ConnectionPoint = (UCOMIConnectionPoint)tempConnectionPoint;
+            m_ConnectionPoint = tempConnectionPoint;
             m_aEventSinkHelpers = new ArrayList();
         }
 
