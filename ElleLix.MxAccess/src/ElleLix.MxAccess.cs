@@ -15,23 +15,7 @@ namespace ElleLix.MxAccess {
         /// </summary>
         private void Init() {
 			UCOMIConnectionPoint tempConnectionPoint = null;
-			Guid TmpGUID = new Guid(new byte[] {
-					196,
-					111,
-					10,
-					199,
-					239,
-					9,
-					49,
-					79,
-					136,
-					116,
-					160,
-					73,
-					254,
-					232,
-					122,
-					149});
+			Guid TmpGUID = typeof(_ILMXProxyServerEvents2).GUID;
 
             m_ConnectionPointContainer.FindConnectionPoint(ref TmpGUID, out tempConnectionPoint);
 
@@ -111,23 +95,7 @@ namespace ElleLix.MxAccess {
         private UCOMIConnectionPoint m_ConnectionPoint;
         private void Init() {
 			UCOMIConnectionPoint tempConnectionPoint = null;
-			Guid TmpGUID = new Guid(new byte[] {
-					182,
-					153,
-					130,
-					132,
-					97,
-					221,
-					13,
-					74,
-					163,
-					4,
-					57,
-					71,
-					165,
-					100,
-					184,
-					156});
+			Guid TmpGUID = typeof(_ILMXProxyServerEvents).GUID;
 
             m_ConnectionPointContainer.FindConnectionPoint(ref TmpGUID, out tempConnectionPoint);
 
