@@ -79,11 +79,11 @@ namespace InTouch
         public static Int32 FileReadMessage(String Filename, Int32 FileOffset, String Message_Tag, UInt32 CharsToRead)
         {
             // The stripped name goes into a new local, so Message_Tag itself stays unchanged.
-            String Temp2 = Regex.Replace(Message_Tag, "InTouch:", "", RegexOptions.IgnoreCase);
+            String TagName = Regex.Replace(Message_Tag, "InTouch:", "", RegexOptions.IgnoreCase);
             // The native signature puts CharsToRead before the tag name, which is the reverse of
             // the script order. Swapping these arguments would pass a count where a string pointer
             // is expected.
-            return (Int32)FileMgrFunctions.FileReadMessage(Filename, FileOffset, CharsToRead, Temp2);
+            return (Int32)FileMgrFunctions.FileReadMessage(Filename, FileOffset, CharsToRead, TagName);
 
         }
 
