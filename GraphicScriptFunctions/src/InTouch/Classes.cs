@@ -380,16 +380,16 @@ namespace InTouch
                     //    [INtouch]
                     //    ApplicationDirectory = c:\InTouch
 
-                    String x = global::System.Environment.GetEnvironmentVariable("USERPROFILE");
+                    String winIniPath = global::System.Environment.GetEnvironmentVariable("USERPROFILE");
                     // If USERPROFILE is not set, GetEnvironmentVariable returns null and this line
                     // throws. PlaySound's catch then swallows the exception.
-                    if (x.Length > 0)
+                    if (winIniPath.Length > 0)
                     {
                         // For example, a profile of C:\Users\op gives C:\Users\op\windows\win.ini.
-                        x = x + "\\windows\\win.ini";
+                        winIniPath = winIniPath + "\\windows\\win.ini";
                         // This reads the ApplicationDirectory value into the same buffer. If it is
                         // found, the sound path is the name's .wav file in that directory.
-                        Misc.GetPrivateProfileString("Intouch", "ApplicationDirectory", "", buffer, 1000, x);
+                        Misc.GetPrivateProfileString("Intouch", "ApplicationDirectory", "", buffer, 1000, winIniPath);
                         if (buffer.Length > 0)
                         {
                             String directory = buffer.ToString();
