@@ -185,8 +185,7 @@ namespace InTouch
         {
             // A new player is created on each call. An async or looping sound started here can
             // only be stopped through this same instance, which the script never sees again.
-            PlaySoundScriptAPI ps = new PlaySoundScriptAPI();
-            ps.PlaySound(SoundName, Flags);
+            new PlaySoundScriptAPI().PlaySound(SoundName, Flags);
         }
 
 
