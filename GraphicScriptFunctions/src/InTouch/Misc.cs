@@ -12,7 +12,7 @@ namespace InTouch
     {
         internal const string ItAppPathDllName = "ItAppPath.dll";
         internal const string WwScriptDllName = "wwscript.dll";
-        internal const string kernalDllName = "Kernel32.dll";
+        internal const string KernelDllName = "Kernel32.dll";
 
         [DllImport("User32.Dll", EntryPoint = "FindWindow")]
         public static extern nint FindWindow(string lpClassName, string lpWindowName);
@@ -43,7 +43,7 @@ namespace InTouch
         /// With CharSet.Auto this binds to the Unicode variant of the kernel function. The size
         /// argument counts characters.
         /// </summary>
-        [DllImport(kernalDllName, CharSet = CharSet.Auto)]
+        [DllImport(KernelDllName, CharSet = CharSet.Auto)]
         public static extern int GetPrivateProfileString(
             String AppName, String KeyName, String Default, StringBuilder returnString, int size, String name);
 
