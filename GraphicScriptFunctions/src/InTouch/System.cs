@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace InTouch
 {
     /// <summary>
-    /// This name hides the System namespace inside the InTouch namespace, which is why Classes.cs
+    /// This name hides the System namespace inside the InTouch namespace, which is why Functions.cs
     /// writes global::System for framework types.
     /// </summary>
     public static class System
