@@ -14,7 +14,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Logger2 = ElleLix.Visualization.GraphicObjects.Logger;
+using PackageLogger = ElleLix.Visualization.GraphicObjects.Logger;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using ElleLix.Scripting;
@@ -292,7 +292,7 @@ namespace ElleLix.Visualization.GraphicObjects
 
         private void LogTime(string loadedBy, string loadMode, long containerLoadTime, long grmConversionAndSaveTime)
         {
-            Logger2.LogCustom(Logger2.CustomFlags.Conversion, string.Format("Symbol Loaded by: {0}, Symbol: {1},  Container load mode: {2}, AASymbolContanier load time: {3}, GRM conversion and save time: {4}", loadedBy, m_graphicName, loadMode, containerLoadTime, grmConversionAndSaveTime));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.Conversion, string.Format("Symbol Loaded by: {0}, Symbol: {1},  Container load mode: {2}, AASymbolContanier load time: {3}, GRM conversion and save time: {4}", loadedBy, m_graphicName, loadMode, containerLoadTime, grmConversionAndSaveTime));
         }
 
         private long StopTimer(Stopwatch timer)
@@ -924,7 +924,7 @@ namespace ElleLix.Visualization.GraphicObjects
                     {
                         MxReference mxRef = new MxReferenceClass();
                         mxRef.FullReferenceString = attr;
-                        Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("- Attribute reference: {0}", attr));
+                        PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("- Attribute reference: {0}", attr));
 
                         MxValue value = new MxValueClass();
                         value.PutMxReference(mxRef);
@@ -948,7 +948,7 @@ namespace ElleLix.Visualization.GraphicObjects
         /// </summary>
         private aaCompiledData CompileGraphicData(ref ArrayList attributes, ref ArrayList libraries, ContainerHelper containerHelper, bool showIndividualCompiledInfo)
         {
-            Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("Enter - Compiling the GraphicData '{0}'", m_graphicName));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("Enter - Compiling the GraphicData '{0}'", m_graphicName));
             aaCompiledData compiledData = null;
             try
            {
@@ -990,7 +990,7 @@ namespace ElleLix.Visualization.GraphicObjects
             {
                 aaGraphicContainer.IsPreviewValidation = false;
             }
-            Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("Completed - Compiling the GraphicData '{0}' with attribute count: {1}", m_graphicName, attributes.Count));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("Completed - Compiling the GraphicData '{0}' with attribute count: {1}", m_graphicName, attributes.Count));
             return compiledData;
         }
 
@@ -1006,7 +1006,7 @@ namespace ElleLix.Visualization.GraphicObjects
                 return;
             }
 
-            Logger2.LogCustom(Logger2.CustomFlags.ViewAppReference, $"Resolving viewapp references for graphic : {m_graphicName}");
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ViewAppReference, $"Resolving viewapp references for graphic : {m_graphicName}");
 
             string[] convertedViewAppPaths = null;
 
@@ -1055,7 +1055,7 @@ namespace ElleLix.Visualization.GraphicObjects
         /// </summary>
         private void ValidateLinkedSymbol(ref AttributeHandle graphicDefHandle, ref byte[] graphicDefinition, bool duplicating, SymbolOverride symbolOverride)
         {
-            Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("Enter - validating linked symbol '{0}'", m_graphicName));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("Enter - validating linked symbol '{0}'", m_graphicName));
             ContainerHelper containerHelper = null;
             try
             {
@@ -1113,7 +1113,7 @@ namespace ElleLix.Visualization.GraphicObjects
                 if (containerHelper != null)
                     containerHelper.Dispose();
             }
-            Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("Completed - validating linked symbol '{0}'", m_graphicName));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("Completed - validating linked symbol '{0}'", m_graphicName));
         }
 
         /// <summary>
@@ -1617,7 +1617,7 @@ namespace ElleLix.Visualization.GraphicObjects
 
             if (wizardOverridesHandle.shPrimitiveId <= 0 || wizardOverridesHandle.shAttributeId <= 0)
             {
-                Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("_SymbolOverrides attribute doesnt exist on the instance for the selected instance '{0}', hence skipping loading and compiling the graphic.", m_graphicName));
+                PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("_SymbolOverrides attribute doesnt exist on the instance for the selected instance '{0}', hence skipping loading and compiling the graphic.", m_graphicName));
                 return;
             }
 
@@ -1626,22 +1626,22 @@ namespace ElleLix.Visualization.GraphicObjects
             IEnumerable<SymbolOverride> overrides = WizardSettings.GetSymbolOverrides(wizardOverridesXml);
             if (overrides == null)
             {
-                Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, "Failed to load 'SymbolOverrides' from the attribute, hence skipping loading and compiling the graphic.");
+                PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, "Failed to load 'SymbolOverrides' from the attribute, hence skipping loading and compiling the graphic.");
                 return;
             }
             var overrideByName = overrides
                 .FirstOrDefault(x => string.Equals(x.Name, m_primitiveFullName, StringComparison.CurrentCultureIgnoreCase));
             if (overrideByName == null || overrideByName.OverridesExist == false)
             {
-                Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("There are no symboloverrides for the selected symbol '{0}', hence skipping loading and compiling the graphic.", m_graphicName));
+                PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("There are no symboloverrides for the selected symbol '{0}', hence skipping loading and compiling the graphic.", m_graphicName));
                 return;
             }
-            Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("Started validating the symbol for the selected symbol '{0}', with available object wizard symbol overrides \n\r\t {1}", m_graphicName, overrideByName));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("Started validating the symbol for the selected symbol '{0}', with available object wizard symbol overrides \n\r\t {1}", m_graphicName, overrideByName));
 
             AttributeHandle hGraphicDefinition = m_packageSite.GetAttributeHandle(GetFullAttributeName("_VisualElementDefinition"));
             m_packageSite.GetAttribute(ref hGraphicDefinition, scratchMxValue);
             SaveGraphicDefinition(ref hGraphicDefinition, scratchMxValue, false, false, "Pre-validate Wizard Overrides", overrideByName);
-            Logger2.LogCustom(Logger2.CustomFlags.ObjectWizard, string.Format("Completed validating the symbol '{0}' with available object wizard symbol overrides.", m_graphicName));
+            PackageLogger.LogCustom(PackageLogger.CustomFlags.ObjectWizard, string.Format("Completed validating the symbol '{0}' with available object wizard symbol overrides.", m_graphicName));
 
         }
 
