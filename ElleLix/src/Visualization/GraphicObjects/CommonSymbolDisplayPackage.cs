@@ -337,20 +337,20 @@ namespace ElleLix.Visualization.GraphicObjects
                 long containerLoadTime;
                 containerHelper = LoadGraphicDefinition(savingGraphic, duplicating, symbolOverride, originalTopLevelVERefs, graphicDefinition, true, out containerLoadTime);
 
-                ArrayList veRefsNew = new ArrayList();
-                ArrayList attributes = new ArrayList();
+                ArrayList attributeReferences = new ArrayList();
+                ArrayList libraries = new ArrayList();
                 // Errors are cleared before compiling because compiledData.Errors points at this
                 // same list, and compile errors are added to it.
                 m_errors.Clear();  // Clear old errors
 
-                aaCompiledData compiledData = CompileGraphicData(ref veRefsNew, ref attributes, containerHelper, symbolOverride != null);
+                aaCompiledData compiledData = CompileGraphicData(ref attributeReferences, ref libraries, containerHelper, symbolOverride != null);
 
                 // Wizard overrides on an instance only refresh the attribute references. The
                 // stored definition, thumbnail and GRM copy are left untouched.
                 if (symbolOverride != null && m_isTemplate == false)
                 {
-                    containerHelper.GetEmbeddedLibraryGraphicsRelativeReferences(veRefsNew);
-                    SetAttributeReferences(veRefsNew);
+                    containerHelper.GetEmbeddedLibraryGraphicsRelativeReferences(attributeReferences);
+                    SetAttributeReferences(attributeReferences);
                     LogTime(calledBy, "Full load and compile all", containerLoadTime, grmConversionSaveTime);
                     return;
                 }
@@ -371,11 +371,11 @@ namespace ElleLix.Visualization.GraphicObjects
 
                 if (m_isLibrarySymbol == true)
                 {
-                    containerHelper.SetLibrarySymbolRelativeReferences(ref veRefsNew);
+                    containerHelper.SetLibrarySymbolRelativeReferences(ref attributeReferences);
                 }
                 else
                 {
-                    containerHelper.GetEmbeddedLibraryGraphicsRelativeReferences(veRefsNew);
+                    containerHelper.GetEmbeddedLibraryGraphicsRelativeReferences(attributeReferences);
                     containerHelper.GetEmbeddedLibraryGraphicsRelativeVisualElementReferences(containerListForSymbolInContainedSymbol);
                 }
                 byte[] graphicDefinitionAfterSaving = null;
@@ -390,7 +390,7 @@ namespace ElleLix.Visualization.GraphicObjects
                     m_packageSite.SetAttribute(ref graphicChangeTypeHandle, scratchMxValue);
                 }
 
-                SetAttributeReferences(veRefsNew);
+                SetAttributeReferences(attributeReferences);
 
                 // When reserialising gives the same bytes, or no bytes, nothing is written back.
                 // Only the derived attributes are refreshed, and GRM conversion runs only if the
@@ -432,12 +432,12 @@ namespace ElleLix.Visualization.GraphicObjects
 
                 Configuration.Internal.IPrimitivePackageSiteInternal primitivePackageSite = (m_packageSite as Configuration.Internal.IPrimitivePackageSiteInternal);
                 // Runtime dependencies are rebuilt from scratch, with one entry for each compiled
-                // attribute.
+                // library.
                 primitivePackageSite.ClearRuntimeDependencies();
 
-                for (int i = 0; i < attributes.Count; i++)
+                for (int i = 0; i < libraries.Count; i++)
                 {
-                    primitivePackageSite.AddRuntimeDependency(attributes[i] as string, "QuickScript2 Library");
+                    primitivePackageSite.AddRuntimeDependency(libraries[i] as string, "QuickScript2 Library");
                 }
 
                 SetThumbnailandPreview(containerHelper, savingGraphic);
@@ -1073,9 +1073,9 @@ namespace ElleLix.Visualization.GraphicObjects
                     containerHelper = new ContainerHelper(m_graphicName, m_owningAutomationObjectName, m_containerType, m_packageSite, false, verefs);
                     containerHelper.Duplicating = duplicating;
                     containerHelper.LoadLinkedSymbol(symbolOverride);
-                    ArrayList veRefsNew = new ArrayList();
+                    ArrayList libraries = new ArrayList();
                     ArrayList attributes = new ArrayList();
-                    CompileGraphicData(ref attributes, ref veRefsNew, containerHelper, true);
+                    CompileGraphicData(ref attributes, ref libraries, containerHelper, true);
                     containerHelper.GetEmbeddedLibraryGraphicsRelativeReferences(attributes);
                     SetAttributeReferences(attributes);
                 }
