@@ -1518,8 +1518,7 @@ namespace ElleLix.Visualization.GraphicObjects
         private ArrayList m_ExternalNamespaces;
         public ArrayList GetExternalNamespaces()
         {
-            var list = m_ExternalNamespaces;
-            return list;
+            return m_ExternalNamespaces;
         }
 
        
