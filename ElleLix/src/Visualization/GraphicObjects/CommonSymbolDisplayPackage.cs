@@ -1664,7 +1664,7 @@ namespace ElleLix.Visualization.GraphicObjects
             bool changed = false;
             if (shLockLevel != (short)aaObjectLockLevel.aaLockLocked && shLockLevel != (short)aaObjectLockLevel.aaLockDerived)
             {
-                scratchMxValue.PutCustomEnum(null, (short)1, (short)0, (short)0);
+                scratchMxValue.PutCustomEnum(null, (short)aaObjectLockLevel.aaLockLocked, 0, 0);
                 m_packageSite.SetAttribute(ref handle, scratchMxValue);
                 changed = true;
             }
