@@ -154,10 +154,10 @@ namespace ElleLix.Visualization.GraphicObjects
             {
                 if (typeSymbolExporter == null)
                 {
-                    string exporterListing =
+                    string exporterPath =
                         Path.Combine(GetFilerepositoryBinPath(), ExporterAssembly + ".dll");
 
-                    Assembly moduleAss = File.Exists(exporterListing) ? Assembly.LoadFrom(exporterListing) : Assembly.Load(ExporterAssembly);
+                    Assembly moduleAss = File.Exists(exporterPath) ? Assembly.LoadFrom(exporterPath) : Assembly.Load(ExporterAssembly);
 
                     typeSymbolExporter = moduleAss.GetType(SymbolExporterClass);
                 }
