@@ -610,14 +610,14 @@ namespace ElleLix.Visualization.GraphicObjects
         private void SaveGraphicDefinitionForGRM(int graphicDefGuid, aaSymbolDisplayContainerBase rootcontainerBase, out long grmConversionAndSaveTime)
         {
             grmConversionAndSaveTime = 0L;
-            Stopwatch grmConversionSaveTime = Stopwatch.StartNew();
+            Stopwatch grmConversionSaveWatch = Stopwatch.StartNew();
             try
             {
                 byte[] newGraphicDefinition = ConvertGraphics(rootcontainerBase);
 
                 if (newGraphicDefinition == null)
                 {
-                    grmConversionAndSaveTime = StopTimer(grmConversionSaveTime);
+                    grmConversionAndSaveTime = StopTimer(grmConversionSaveWatch);
                     Logger.LogError(String.Format("Failed to convert {0} to GRM format. This symbol will not work when used in next gen ViewApp. ", m_graphicName));
                     return;
                 }
@@ -629,7 +629,7 @@ namespace ElleLix.Visualization.GraphicObjects
             {
                 Logger.LogError(String.Format("Failed to save {0} to GRM format. This symbol will not work when used in next gen ViewApp. {1}", m_graphicName, ex.Message));
             }
-            grmConversionAndSaveTime = StopTimer(grmConversionSaveTime);
+            grmConversionAndSaveTime = StopTimer(grmConversionSaveWatch);
         }
         /// <summary>
         /// Probing order: the literal path if it exists, then the MicrosoftExtensionsPCSVersion
