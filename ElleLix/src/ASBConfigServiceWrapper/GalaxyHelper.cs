@@ -19,12 +19,12 @@ namespace ElleLix.ASBConfigServiceWrapper
             bool isModernApp = false;
             // Up-cast the char to an int so we can do the subtraction
             // needed to convert LToP.
-            int intA = Convert.ToInt32(galaxyname[0]) - 20;
+            int guidFirstCharCode = Convert.ToInt32(galaxyname[0]) - 20;
             // Convert the int back to a char where it is now the first letter
             // of the galaxyname if it is a ModernApp to modify the name back to
             // to the actual GUID before checking if the guid is valid.
             // Send in the information if it is not a valid guid we know it's not a ModernApp. 
-            char c = Convert.ToChar(intA);
+            char c = Convert.ToChar(guidFirstCharCode);
             string renameTo = galaxyname.Substring(1);
             renameTo = renameTo.Insert(0, c.ToString());
 
