@@ -84,10 +84,10 @@ namespace ElleLix.Visualization.Client.Application
 
                     if (string.IsNullOrEmpty(owningObject))
                     {
-                        var temp = displayName.Split('.');
-                        if (temp != null && temp.Length > 1)
+                        var nameParts = displayName.Split('.');
+                        if (nameParts != null && nameParts.Length > 1)
                         {
-                            owningObject = temp[0];
+                            owningObject = nameParts[0];
                         }
                     }
                 }
@@ -195,7 +195,7 @@ namespace ElleLix.Visualization.Client.Application
         }
 
         //When running from config tools, it loads from file for preview purpose
-        private ContentInfo LoadLayoutFromFile(string name, string owningObject, string diaplayName)
+        private ContentInfo LoadLayoutFromFile(string name, string owningObject, string displayName)
         {
             VisualElementReferenceList referencesList = null;
 
@@ -223,7 +223,7 @@ namespace ElleLix.Visualization.Client.Application
                 {
                     layout = new Layout.Model.Layout
                     {
-                        Name = diaplayName
+                        Name = displayName
                     };
                     layout.Load(fs, referencesList);
                 }
@@ -242,11 +242,11 @@ namespace ElleLix.Visualization.Client.Application
         private ContentInfo LoadLayoutFromBlob(string name, IConfigurationDataLoader loader, string owningObject,
             string displayName)
         {
-            ElleLix.Visualization.Client.Common.VisualElementReferenceList vERL = null;
+            ElleLix.Visualization.Client.Common.VisualElementReferenceList referencesList = null;
             var verl = LayoutMetadataCache.GetVerl(name);
             if (verl != null)
             {
-                vERL = new VisualElementReferenceList(verl.ToArray(), Enumerable.Repeat(true, verl.Count()).ToArray());
+                referencesList = new VisualElementReferenceList(verl.ToArray(), Enumerable.Repeat(true, verl.Count()).ToArray());
             }
 
             using (var ms = loader.LoadContent(name, ContentCategory.Layout))
@@ -267,7 +267,7 @@ namespace ElleLix.Visualization.Client.Application
                 };
                 using (var layoutMemStream = new MemoryStream(visualPortionBytes))
                 {
-                    layout.Load(layoutMemStream, vERL);
+                    layout.Load(layoutMemStream, referencesList);
                 }
 
                 IContentContainer container = null;
@@ -299,7 +299,7 @@ namespace ElleLix.Visualization.Client.Application
                 }
 
                 // Built after the container so the navigation model can be tied to it.
-                var navModel = navPortionBytes != null ? LoadLayoutNavigationModelFromBlob(name, navPortionBytes,vERL, container) : null;
+                var navModel = navPortionBytes != null ? LoadLayoutNavigationModelFromBlob(name, navPortionBytes,referencesList, container) : null;
                 return new ContentInfo(layout, navModel, container);
             }
         }
@@ -386,8 +386,8 @@ namespace ElleLix.Visualization.Client.Application
                 {
                     // Two length-prefixed sections precede the container data. For example,
                     // lengths 10 and 20 put the container at byte 4+10+4+20 = 38.
-                    int originalPos = reader.ReadInt32();
-                    reader.BaseStream.Seek(originalPos, SeekOrigin.Current);
+                    int firstSectionLength = reader.ReadInt32();
+                    reader.BaseStream.Seek(firstSectionLength, SeekOrigin.Current);
 
                     var length = reader.ReadInt32();
                     // Seek already returns the new position, so this assignment leaves the
