@@ -338,8 +338,7 @@ namespace ElleLix.Visualization.Client.Application
                 "Layout", layoutName + ".aaNav");
             try
             {
-                var result = navClient.LoadNavigationModel(navigationFilePath, container);
-                return result;
+                return navClient.LoadNavigationModel(navigationFilePath, container);
             }
             catch (NavigationException navEx)
             {

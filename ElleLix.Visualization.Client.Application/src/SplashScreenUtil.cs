@@ -18,8 +18,7 @@ namespace ElleLix.Visualization.Client.Application
                 // can treat that as "show no splash image".
                 if ((!string.IsNullOrWhiteSpace(splashScreenImagePath)) && File.Exists(splashScreenImagePath))
                 {
-                    BitmapImage bitmapImage = new BitmapImage(new Uri(splashScreenImagePath));
-                    return bitmapImage;
+                    return new BitmapImage(new Uri(splashScreenImagePath));
                 }
 
                 return null;

@@ -31,7 +31,6 @@ namespace ElleLix.Visualization.Client.Application.Model
         public static ObjectNameValidationResult IsObjectNameValid(string objectName)
         {
             //*****************Start - Object name validation*****************
-            var isValid = ObjectNameValidationResult.Valid;
             // Whitespace-only names are not Empty here; they fail the patterns and report
             // IllegalCharacters.
             if (string.IsNullOrEmpty(objectName))
@@ -54,7 +53,7 @@ namespace ElleLix.Visualization.Client.Application.Model
                 return ObjectNameValidationResult.IllegalCharacters;
             }
             //****************End - Object name validation*****************
-            return isValid;
+            return ObjectNameValidationResult.Valid;
         }
     }
 }

@@ -190,9 +190,7 @@ namespace ElleLix.Visualization.Client.Application.Model
 
 				// Diagonal pixels over diagonal inches, rounded to the nearest integer. Example:
 				// 1920x1080 at 24 inches gives 2203 / 24, which is 92.
-				var ppi = Convert.ToInt32(Math.Sqrt(Math.Pow(this.Resolution.Width, 2) + Math.Pow(this.Resolution.Height, 2)) / this.DiagonalSize);
-
-				return ppi;
+				return Convert.ToInt32(Math.Sqrt(Math.Pow(this.Resolution.Width, 2) + Math.Pow(this.Resolution.Height, 2)) / this.DiagonalSize);
 			}
 		}
 

@@ -72,8 +72,7 @@ namespace ElleLix.Visualization.Client.Application.Model
         {
             var document = new XDocument();
 
-            XElement profileElement = Serialize();
-            document.Add(profileElement);
+            document.Add(Serialize());
 
             document.Save(stream);
         }
