@@ -169,44 +169,44 @@ namespace ElleLix.Visualization.Client.Application
             // Only null throws here. Empty or malformed text returns the invalid tuple instead.
             ThrowHelper.ThrowIfArgumentNull<string>(displayTypeIdentifier, nameof(displayTypeIdentifier));
 
-            string[] bothString = displayTypeIdentifier.Split(new[] { PrefixSeparator }, StringSplitOptions.None);
+            string[] identifierParts = displayTypeIdentifier.Split(new[] { PrefixSeparator }, StringSplitOptions.None);
 
             // Requires exactly one '|', a non-blank identifier before it and a comma after it. Any
             // other input gives (false, empty strings, false).
-            if (bothString.Length == 2)
+            if (identifierParts.Length == 2)
             {
-                string identifier = bothString[0];
+                string identifier = identifierParts[0];
                 // GTB Items are loaded after the graphics are loaded, so the check here cannot be done as Identifier will be ""
                 if (!string.IsNullOrWhiteSpace(identifier))
                 {
-                    int firstComma = bothString[1].IndexOf(Comma);
+                    int firstComma = identifierParts[1].IndexOf(Comma);
 
                     if (firstComma != InvalidIndex)
                     {
                         // For example, "Plant1|Ns.Disp, MyAsm" gives typeName "Disp", namespace
                         // "Ns" and assembly "MyAsm". A type name with no dot gets an empty
                         // namespace.
-                        var typeTypeFullName = bothString[1].Substring(0, firstComma);
+                        var typeFullName = identifierParts[1].Substring(0, firstComma);
 
                         // Prefer short name if available
                         string typeName = string.Empty;
                         string typeNamespace = string.Empty;
-                        var shortTypeNamePosition = typeTypeFullName.LastIndexOf(Dot);
+                        var shortTypeNamePosition = typeFullName.LastIndexOf(Dot);
                         if (shortTypeNamePosition != InvalidIndex)
                         {
-                            typeName = typeTypeFullName.Substring(shortTypeNamePosition + 1);
-                            typeNamespace = typeTypeFullName.Substring(0, shortTypeNamePosition);
+                            typeName = typeFullName.Substring(shortTypeNamePosition + 1);
+                            typeNamespace = typeFullName.Substring(0, shortTypeNamePosition);
                         }
                         else
                         {
-                            typeName = typeTypeFullName;
+                            typeName = typeFullName;
                         }
 
-                        var assemblyName = bothString[1].Substring(firstComma + 1).Trim();
+                        var assemblyName = identifierParts[1].Substring(firstComma + 1).Trim();
 
                         // The Windows Forms check loads the assembly, so every valid parse can
                         // trigger an assembly load.
-                        return (true, identifier, typeName, typeNamespace, assemblyName, IsWinformsControl(typeTypeFullName, assemblyName));
+                        return (true, identifier, typeName, typeNamespace, assemblyName, IsWinformsControl(typeFullName, assemblyName));
                     }
                 }
             }
