@@ -97,7 +97,7 @@ namespace ElleLix.Visualization.Client.Application
             var contentParts = SplitByPrefix(contentIdentifier);
 
             // Only exactly one '|' counts as a prefix, so "a|b|c" gives false.
-            return contentParts.Length == 2 ? true : false;
+            return contentParts.Length == 2;
         }
 
         /// <summary>
