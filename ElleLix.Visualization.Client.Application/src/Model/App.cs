@@ -102,9 +102,9 @@ namespace ElleLix.Visualization.Client.Application.Model
             // check; a culture value ending in "neutral" is still probed.
             if (chunks.Length >= 3)
             {
-                var chunk = chunks[2];
+                var culture = chunks[2];
                 // We ignore requests for /en,/fr, resource dlls in local languages
-                if (assemblyName.EndsWith(".resources", StringComparison.OrdinalIgnoreCase) && !chunk.EndsWith("neutral", StringComparison.OrdinalIgnoreCase))                
+                if (assemblyName.EndsWith(".resources", StringComparison.OrdinalIgnoreCase) && !culture.EndsWith("neutral", StringComparison.OrdinalIgnoreCase))                
                 {
                     return null;
                 }
@@ -942,7 +942,7 @@ namespace ElleLix.Visualization.Client.Application.Model
 
         private bool LoadScreenProfileFromPath ( string selectedProfileName )
         {
-            var bRet = false;
+            var isLoaded = false;
             System.IO.Stream stream = null;
 
             try
@@ -960,7 +960,7 @@ namespace ElleLix.Visualization.Client.Application.Model
                     var activeScreenProfile = LoadScreenProfileFromStream(selectedProfileName, stream);
                     if(activeScreenProfile != null)
                     {
-                        bRet = true;
+                        isLoaded = true;
                         // ScreenProfile changes only on success, so a failed load keeps the
                         // previous profile.
                         ScreenProfile = activeScreenProfile;
@@ -985,7 +985,7 @@ namespace ElleLix.Visualization.Client.Application.Model
                 }
             }
 
-            return bRet;
+            return isLoaded;
         }
 
         private static ScreenProfile LoadScreenProfileFromStream(string selectedProfileName, Stream stream)
