@@ -62,13 +62,13 @@ namespace ElleLix.Visualization.Client.Application.Model
       /// <summary>
       /// Get the description for an enum.
       /// </summary>
-      /// <param name="value">Type of enum.</param>
+      /// <param name="enumType">Type of enum.</param>
       /// <param name="name">Name of enum.</param>
       /// <returns> the description for the enum.</returns>
-      public static string GetEnumDescription(Type value, string name)
+      public static string GetEnumDescription(Type enumType, string name)
       {
          // name must be a declared member name of the enum type.
-         var attributes = value.GetField(name).GetCustomAttributes(typeof(DescriptionAttribute), false) as DescriptionAttribute[];
+         var attributes = enumType.GetField(name).GetCustomAttributes(typeof(DescriptionAttribute), false) as DescriptionAttribute[];
          if (attributes.Length == 0)
          {
             return name;
@@ -80,15 +80,15 @@ namespace ElleLix.Visualization.Client.Application.Model
       /// <summary>
       /// Retieves the enum value by description.
       /// </summary>
-      /// <param name="value">Type of the enum object.</param>
+      /// <param name="enumType">Type of the enum object.</param>
       /// <param name="description">String  value.</param>
       /// <returns>The enum value, if found. </returns>
-      public static object GetEnumValue(Type value, string description)
+      public static object GetEnumValue(Type enumType, string description)
       {
          // Fields are checked in declaration order, and the first whose description or name
          // exactly equals the text wins. With no match, the input string itself is returned rather
          // than an enum value.
-         foreach (System.Reflection.FieldInfo fieldInfo in value.GetFields())
+         foreach (System.Reflection.FieldInfo fieldInfo in enumType.GetFields())
          {
             var attributes = fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false) as DescriptionAttribute[];
 
