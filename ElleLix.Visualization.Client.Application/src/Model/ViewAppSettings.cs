@@ -69,18 +69,18 @@ namespace ElleLix.Visualization.Client.Application.Model
         public string ViewAppInstanceName { get; private set; }
 
         /// <summary>
-        /// Loads the viewapp settings from the specified <paramref name="streamReader" />.
+        /// Loads the viewapp settings from the specified <paramref name="stream" />.
         /// </summary>
-        /// <param name="streamReader">stream reader to use.</param>
+        /// <param name="stream">stream to use.</param>
         /// <exception cref="IOException">When an I/O error occurs.</exception>
-        public void Load(Stream streamReader)
+        public void Load(Stream stream)
         {
-            ThrowHelper.ThrowIfArgumentNull(streamReader, "streamReader");
+            ThrowHelper.ThrowIfArgumentNull(stream, "stream");
 
             try
             {
-                // Disposing the BinaryReader also closes streamReader.
-                using (var reader = new BinaryReader(streamReader))
+                // Disposing the BinaryReader also closes stream.
+                using (var reader = new BinaryReader(stream))
                 {                   
                     reader.ReadInt32(); // Do not remove, check for version
                     this.ScreenProfileReferenceIndex = reader.ReadInt32();
