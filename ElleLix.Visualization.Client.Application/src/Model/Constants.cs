@@ -263,11 +263,11 @@ namespace ElleLix.Visualization.Client.Application.Model
         public const string AppReferencesFilePath = @"ViewApp\App.aaVERL";
         public const string SelectedScreenProfileNodeName = "ScreenProfile";
         public const string AppNavigationFilePath = @"ViewApp\App.aaNav";
+        public const string SymbolCategory = "Symbol";
         /// <summary>
         /// "Layout" here is a category value; it equals the Layout folder constant but is a
         /// separate constant.
         /// </summary>
-        public const string SymbolCategory = "Symbol";
         public const string LayoutCategory = "Layout";
     }
 }
