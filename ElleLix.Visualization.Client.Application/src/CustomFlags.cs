@@ -16,7 +16,7 @@ namespace ElleLix.Visualization.Client.Application
         internal static readonly string ShowScreenInfo = "ShowScreenInfo";
         internal static readonly string UpdateScreenInfo = "UpdateScreenInfo";
         internal static readonly string HideContent = "HideContent";
-        internal static readonly string SlideinPaneDisplatcher = "SlideinPaneDispatcher";
+        internal static readonly string SlideinPaneDispatcher = "SlideinPaneDispatcher";
         internal static readonly string LayoutAutoFill = "LayoutAutoFill";
     }
 }

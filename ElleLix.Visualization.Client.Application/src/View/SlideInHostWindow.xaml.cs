@@ -154,10 +154,10 @@ namespace ElleLix.Visualization.Client.Application.View
                 setWindowSizeDispatcher.Stop();
                 setWindowSizeDispatcher = null;
 
-                Logger.LogCustom(CustomFlags.SlideinPaneDisplatcher, () => { return "SetWindowSizeDispatcher Timer stopped"; });
+                Logger.LogCustom(CustomFlags.SlideinPaneDispatcher, () => { return "SetWindowSizeDispatcher Timer stopped"; });
             };
             setWindowSizeDispatcher.Start();
-            Logger.LogCustom(CustomFlags.SlideinPaneDisplatcher, () => { return "SetWindowSizeDispatcher Timer Started"; });
+            Logger.LogCustom(CustomFlags.SlideinPaneDispatcher, () => { return "SetWindowSizeDispatcher Timer Started"; });
         }
 
         /// <summary>
