@@ -143,7 +143,7 @@ namespace ElleLix.Visualization.Client.Application.View
 
             // Ticks every 500 ms until the host is loaded, then sizes once and stops.
             var setWindowSizeDispatcher = new DispatcherTimer() { Interval = TimeSpan.FromMilliseconds(500) };
-            setWindowSizeDispatcher.Tick += (e, s) =>
+            setWindowSizeDispatcher.Tick += (s, e) =>
             {
                 if (this.IsLoaded == false)
                 {
@@ -237,9 +237,9 @@ namespace ElleLix.Visualization.Client.Application.View
                 // Read before closing, because once the popup is already closed the dock site
                 // raises no closed event. In that case the handler is called directly so the
                 // workspace border is still collapsed.
-                var closePopup = this.dockSite.PrimaryDockHost.IsAutoHidePopupOpen;
+                var wasPopupOpen = this.dockSite.PrimaryDockHost.IsAutoHidePopupOpen;
                 this.dockSite.PrimaryDockHost.CloseAutoHidePopup(false, false);
-                if (closePopup == false)
+                if (wasPopupOpen == false)
                 {
                     this.OnSlideInPaneClosed(null, null);
                 }
@@ -274,10 +274,10 @@ namespace ElleLix.Visualization.Client.Application.View
                 // As in GetToolWindow, only the first window of the first container is activated.
                 // A position with no matching case leaves the collection null, and nothing
                 // happens.
-                var toolWindow = toolWindowContainerCollection[0]?.Windows;
-                if (toolWindow != null && toolWindow.Count > 0 && toolWindow[0] != null)
+                var toolWindows = toolWindowContainerCollection[0]?.Windows;
+                if (toolWindows != null && toolWindows.Count > 0 && toolWindows[0] != null)
                 {
-                    toolWindow[0].Activate();
+                    toolWindows[0].Activate();
                 }
             }
         }
@@ -309,12 +309,12 @@ namespace ElleLix.Visualization.Client.Application.View
                     break;
             }
 
-            var slideInWindow = this.GetToolWindow(direction);
-            if (slideInWindow != null)
+            var toolWindow = this.GetToolWindow(direction);
+            if (toolWindow != null)
             {
                 // The pane is opened through the dock site by activating its placeholder rather
                 // than by calling OpenSlideInPane.
-                slideInWindow.Activate();
+                toolWindow.Activate();
                 return true;
             }
 
