@@ -167,14 +167,14 @@ namespace ElleLix.Visualization.Client.Application.View
 
         private static void ApplyPropertyOverrides(ElleLix.Client.ViewApp.ContentInfo contentInfo, Display display)
         {
-            if (display.FrameworkElement is IInitialRuntimeProperties isInitializable)
+            if (display.FrameworkElement is IInitialRuntimeProperties initialRuntimeProperties)
             {
-                isInitializable.OwningObject = contentInfo.OwningObject;
+                initialRuntimeProperties.OwningObject = contentInfo.OwningObject;
                 // OwningObject is always assigned, even when it is null. Initial property values
                 // are replaced only when overrides are given.
                 if (contentInfo.PropertyOverrides != null)
                 {
-                    isInitializable.InitialCustomPropertyValues = contentInfo.PropertyOverrides;
+                    initialRuntimeProperties.InitialCustomPropertyValues = contentInfo.PropertyOverrides;
                 }
             }
         }
@@ -246,10 +246,10 @@ namespace ElleLix.Visualization.Client.Application.View
             var childControl = control as FrameworkElement;
             if (childControl != null)
             {
-                AcfWindow owingWindow = GetOwningWindow(childControl);
-                if (owingWindow != null && owingWindow.SlideInHostWindow != null)
+                AcfWindow owningWindow = GetOwningWindow(childControl);
+                if (owningWindow != null && owningWindow.SlideInHostWindow != null)
                 {
-                    owingWindow.SlideInHostWindow.ActivateSlideInPane(slideInPanePosition);
+                    owningWindow.SlideInHostWindow.ActivateSlideInPane(slideInPanePosition);
                 }
             }
         }
@@ -1116,9 +1116,9 @@ namespace ElleLix.Visualization.Client.Application.View
         private AcfWindow GetOwningWindow(FrameworkElement childControl)
         {
             AcfWindow window = null;
-            if (GetService(typeof(ShowContentService)) is ShowContentService servicesLoader)
+            if (GetService(typeof(ShowContentService)) is ShowContentService showContentService)
             {
-                window = servicesLoader.GetOwningWindow(childControl);
+                window = showContentService.GetOwningWindow(childControl);
             }
 
             return window;
