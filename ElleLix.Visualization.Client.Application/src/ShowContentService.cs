@@ -1861,7 +1861,7 @@ namespace ElleLix.Visualization.Client.Application
         /// Gets the window of the layout assigned to primary screen.
         /// </summary>
         /// <returns>Window or null</returns>
-        internal Window GetPrimaryscreenWindow()
+        internal Window GetPrimaryScreenWindow()
         {
             foreach (Layout layout in this.TopLayouts)
             {

@@ -839,7 +839,7 @@ namespace ElleLix.Visualization.Client.Application.View
                 ShowContentService showContentService = (ShowContentService)Application.GetService(typeof(ShowContentService));
                 // The primary-screen window is preferred. If there is none, the first window is
                 // used.
-                return showContentService?.GetPrimaryscreenWindow() ?? showContentService?.GetFirstOrDefaultWindow();
+                return showContentService?.GetPrimaryScreenWindow() ?? showContentService?.GetFirstOrDefaultWindow();
             }
         }
 
@@ -1007,7 +1007,7 @@ namespace ElleLix.Visualization.Client.Application.View
         /// </summary>
         /// <param name="sender">Sender by which this event was raised.</param>
         /// <param name="slideInPaneEventArgs">The slideIn pane event args.</param>
-        internal void RaiseSlideInWindowopened(object sender, SlideInPaneEventArgs slideInPaneEventArgs)
+        internal void RaiseSlideInWindowOpened(object sender, SlideInPaneEventArgs slideInPaneEventArgs)
         {
             EventHandler<SlideInPaneEventArgs> handler = SlideInWindowOpened;
 

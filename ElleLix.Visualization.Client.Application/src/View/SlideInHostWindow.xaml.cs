@@ -208,7 +208,7 @@ namespace ElleLix.Visualization.Client.Application.View
                     this.prevFocusElement = null;
                 }
                 // Open and close notifications both carry the layout's ActualScreen.
-                App.Application?.RaiseSlideInWindowopened(this, new SlideInPaneEventArgs { ScreenName = this.layout.ActualScreen });
+                App.Application?.RaiseSlideInWindowOpened(this, new SlideInPaneEventArgs { ScreenName = this.layout.ActualScreen });
             }
         }
 
