@@ -925,7 +925,7 @@ namespace ElleLix.Visualization.Client.Application
                 // From Platform, We can't set the window width/height smaller than these values
                 // even we do so, Window will take care of minimum width / height
                 // to make sure it is not smaller.
-                relativeSize.Width = Math.Max(relativeSize.Width, 166);
+                relativeSize.Width = Math.Max(relativeSize.Width, Screen.MinTitlebarWidth);
                 relativeSize.Height = Math.Max(relativeSize.Height, 35);
             }
             else

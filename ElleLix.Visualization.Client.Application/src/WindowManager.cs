@@ -523,11 +523,11 @@ internal sealed class WindowManager : IWindowManager
         // Example: an 800x600 layout with a title bar gives 802x635.
         Size size = new Size(layout.Width, layout.Height);
         if (layout.HasTitleBar)
-            size.Height += 33;
+            size.Height += Screen.TitlebarHeight;
 
         // Take into account window border.
-        size.Width += 2;
-        size.Height += 2;
+        size.Width += Screen.Border;
+        size.Height += Screen.Border;
 
         return size;
     }
