@@ -496,9 +496,9 @@ namespace ElleLix.Visualization.Client.Application
         /// Resume the suspended UI changes and order the mcp contents as per order provided.
         /// </summary>
         /// <param name="layoutId">Identifier for layout.</param>
-        /// <param name="mCPOrderInfos">List of mcp order informations.</param>
+        /// <param name="mcpOrderInfos">List of mcp order informations.</param>
         /// <param name="mcpsToOperateUpon">List of mcps to operate upon .</param>
-        private void ResumeMCPUIChanges(string layoutId, IEnumerable<MCPOrderInfo> mCPOrderInfos, IEnumerable<ContentPaneBase> mcpsToOperateUpon)
+        private void ResumeMCPUIChanges(string layoutId, IEnumerable<MCPOrderInfo> mcpOrderInfos, IEnumerable<ContentPaneBase> mcpsToOperateUpon)
         {
             if (mcpsToOperateUpon != null)
             {
@@ -507,14 +507,14 @@ namespace ElleLix.Visualization.Client.Application
                     {
                         // The order entry is matched to the pane by an exact, case-sensitive name
                         // comparison that ignores empty names.
-                        var orderedContents = mCPOrderInfos.FirstOrDefault(sci => !string.IsNullOrEmpty(sci.MCPName) && string.Equals(sci.MCPName, mcp.Name)).ContentNames.Select(cn => PathUtil.GetNameFromPath(cn));
+                        var orderedContents = mcpOrderInfos.FirstOrDefault(orderInfo => !string.IsNullOrEmpty(orderInfo.MCPName) && string.Equals(orderInfo.MCPName, mcp.Name)).ContentNames.Select(cn => PathUtil.GetNameFromPath(cn));
                         Logger.LogCustom(CustomFlags.ShowContent, () =>
                         {
                             var contentOrder = string.Empty;
 
-                            foreach (var v in orderedContents)
+                            foreach (var contentName in orderedContents)
                             {
-                                contentOrder = string.Join(" ", contentOrder, v);
+                                contentOrder = string.Join(" ", contentOrder, contentName);
                             }
                             return string.Join(" pane content order:", mcp.Name, contentOrder);
                         });
@@ -1311,9 +1311,9 @@ namespace ElleLix.Visualization.Client.Application
         /// <param name="predicate">Considers only panes which matches the predicate.</param>
         public IEnumerable<ContentPane> GetAllPanes(Func<ContentPane, bool> predicate)
         {
-            return this.WindowManager.TopLayouts.SelectMany(w =>
+            return this.WindowManager.TopLayouts.SelectMany(layout =>
             {
-                return w.GetPanes(p => p is ContentPane pane && predicate(pane), true);
+                return layout.GetPanes(p => p is ContentPane pane && predicate(pane), true);
             }).Cast<ContentPane>();
         }
 
@@ -1323,9 +1323,9 @@ namespace ElleLix.Visualization.Client.Application
         /// <param name="predicate">Considers only panes which matches the predicate.</param>
         public IEnumerable<ContentPaneBase> AllTopLevelPanes(Func<ContentPaneBase, bool> predicate)
         {
-            return this.WindowManager.TopLayouts.SelectMany(w =>
+            return this.WindowManager.TopLayouts.SelectMany(layout =>
             {
-                return w.GetPanes(predicate);
+                return layout.GetPanes(predicate);
             });
         }
 
@@ -2772,7 +2772,7 @@ namespace ElleLix.Visualization.Client.Application
                     {
                         // The name-to-pane entry is removed once it matches, so a second hide by
                         // the same Name finds nothing.
-                        targetLayout.NamePaneMapper.TryRemove(name, out string out_localPaneName);
+                        targetLayout.NamePaneMapper.TryRemove(name, out _);
                         return matchingPanes;
                     }
                 }
