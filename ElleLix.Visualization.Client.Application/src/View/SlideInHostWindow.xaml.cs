@@ -652,7 +652,7 @@ namespace ElleLix.Visualization.Client.Application.View
         {
             // The cast relies on every tool window in this dock site carrying a PaneSplitDirection
             // Tag, as set in InitializeSlideInPane. A window without one makes this throw.
-            this.OpenSlideInPane((PaneSplitDirection)((FrameworkElement)e.Window).Tag);
+            this.OpenSlideInPane((PaneSplitDirection)e.Window.Tag);
             // The workspace border is visible only while a pane is active.
             this.workspaceBorder.Visibility = this.IsSlideInPaneActive ? Visibility.Visible : Visibility.Collapsed;
         }
