@@ -1066,12 +1066,10 @@ namespace ElleLix.Visualization.Client.Application.View
                     {
                         try
                         {
-                            var loadedObject = XamlReader.Load(fs, pc);
                             // A root that is not a ResourceDictionary throws here and is caught by
                             // the outer handler. Each bad file is logged and skipped, and the
                             // others still merge.
-                            var resources = (ResourceDictionary)loadedObject;
-                            mergedDictionaries.Add(resources);
+                            mergedDictionaries.Add((ResourceDictionary)XamlReader.Load(fs, pc));
                         }
                         catch (ArgumentNullException e)
                         {
