@@ -109,16 +109,16 @@ namespace ElleLix.Visualization.Client.Application.View
             try
             {
                 // Closing all opened layout in view app
-                var windowManager = GetService(typeof(IShowContent)) as IShowContent;
-                if (windowManager is not null)
+                var showContentService = GetService(typeof(IShowContent)) as IShowContent;
+                if (showContentService is not null)
                 {
                     // ToArray iterates over a copy. Closing a layout can then change TopLayouts
                     // without breaking the loop.
-                    foreach (ElleLix.Visualization.Layout.Model.Layout layout in windowManager.TopLayouts.ToArray())
+                    foreach (ElleLix.Visualization.Layout.Model.Layout layout in showContentService.TopLayouts.ToArray())
                     {
                         if (layout is not null)
                         {
-                            windowManager.CloseLayout(layout.Alias);
+                            showContentService.CloseLayout(layout.Alias);
                         }
                     }
                 }
